@@ -1,0 +1,7 @@
+using System;
+
+namespace com.dallato.app
+{
+    // 录音结束
+    public delegate void EndRecordingEventHandler(DateTime endTime, int totalSecond);
+}

@@ -1,0 +1,45 @@
+using com.dallato.app.Model;
+using com.dallato.app.Model.Po;
+using com.dallato.app.Po;
+using com.dallato.app.Service;
+using System;
+using System.Threading.Tasks;
+
+namespace com.dallato.app.Service.Api.Sync
+{
+    public class ProjectApplySync : ISyncProcesser
+    {
+        /// <summary>
+        /// mainId and subId are passed straight to the join-request calls; a sub-type not listed
+        /// here yields the error result.
+        /// </summary>
+        public async Task<DallatoResultObject> Process(long syncLogId, SyncLogSubCategoryType syncType, long mainId, long subId, DateTime logCreateTime)
+        {
+            switch (syncType)
+            {
+                case SyncLogSubCategoryType.撤消项目加入申请:
+                    //删除records
+                    return await ProjectService.Instance.DeleteProjectJoinRequest(mainId, subId);
+                case SyncLogSubCategoryType.创建项目加入申请:
+                    // If storing the join request fails, that result is returned and no message is
+                    // created.
+                    var newMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
+                    if (newMessageResult.statusCode != StatusCode.success)
+                        return newMessageResult;
+                    return await ProjectMessageService.Instance.JoinRequest_New(syncLogId, newMessageResult.data, logCreateTime);
+                case SyncLogSubCategoryType.同意项目加入申请:
+                    var allowedMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
+                    if (allowedMessageResult.statusCode != StatusCode.success)
+                        return allowedMessageResult;
+                    //删除本地申请信息
+                    await ProjectMessageService.Instance.ClearJoinRequest(mainId, subId);
+					return await ProjectMessageService.Instance.JoinRequest_Allowed(syncLogId, allowedMessageResult.data, logCreateTime);
+            }
+            return new DallatoResultObject()
+            {
+                statusCode = StatusCode.error,
+                statusMessage = "未找到匹配的同步处理器"
+            };
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Threading.Tasks;
+using com.dallato.app.Model;
+using com.dallato.app.Model.Po;
+using com.dallato.app.Po;
+using com.dallato.app.Service.Store;
+
+namespace com.dallato.app.Service.Api.Sync
+{
+    /// <summary>
+    /// Handles project-level change records, where mainId is the project id and subId is not used.
+    /// </summary>
+    public class ProjectSync : ISyncProcesser
+    {
+        public async Task<DallatoResultObject> Process(long syncLogId, com.dallato.app.Model.Po.SyncLogSubCategoryType syncType, long mainId, long subId, DateTime logCreateTime)
+        { 
+            switch(syncType)
+            {
+                case SyncLogSubCategoryType.UpdateProject_INFO:
+                    {
+                        var ret = await ProjectService.Instance.UpdateProjectInfo(mainId, false);
+                        return ret;
+                    }  
+                case SyncLogSubCategoryType.DeleteProject_INFO:
+                    {
+                        var ret = await ProjectService.Instance.DeleteProjectInfo(mainId);
+                        return ret;
+                    }
+                // A member-list change reloads the project information, the same call used for
+                // UpdateProject_INFO.
+                case SyncLogSubCategoryType.UpdateProject_MemberList:
+                    {
+                        return await ProjectService.Instance.UpdateProjectInfo(mainId, false);
+                    }
+            }
+            return new DallatoResultObject { statusCode= StatusCode.UN_KNOW_SYNC_ACTION, statusMessage="未找到匹配的同步处理器" };
+
+        }
+    }
+}

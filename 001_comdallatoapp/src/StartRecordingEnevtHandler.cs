@@ -1,0 +1,7 @@
+using System;
+
+namespace com.dallato.app
+{
+    // 开始录音
+    public delegate void StartRecordingEnevtHandler(DateTime sratTime);
+}
