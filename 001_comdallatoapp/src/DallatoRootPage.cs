@@ -1,7 +1,5 @@
 using Xamarin.Forms;
-using com.dallato.app.Service.Model;
 using com.dallato.app.Service;
-using com.dallato.app.Service.Message;
 
 namespace com.dallato.app
 {

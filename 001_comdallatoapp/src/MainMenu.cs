@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using com.dallato.app.Service;
 using com.dallato.app.Pages.Message;
 using com.dallato.app.Po;
-using com.dallato.app.Service.Model;
 using com.dallato.app.Pages;
 using com.dallato.app.Pages.Projects;
 

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Xamarin.Forms;
 using com.dallato.app.Service;
 using com.dallato.app.Po;
-using com.dallato.app.Notification;
 using XLabs.Forms.Controls;
 using XLabs.Web;
 

@@ -1,12 +1,10 @@
 using System;
-using com.dallato.app.Model.My;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Pages.Projects;
 using com.dallato.app.Po;
 using com.dallato.app.Service;
 using com.dallato.app.Service.Api;
 using Xamarin.Forms;
-using com.dallato.app.Service.WebService;
 using com.dallato.app.Pages.Sys;
 using com.dallato.app.Model;
 using Acr.UserDialogs;

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using com.dallato.app.Model.Api;
 using Acr.UserDialogs;
 using XLabs.Caching;
 

@@ -1,12 +1,9 @@
 using System;
 using System.IO;
-using Model.Po;
 using System.Threading.Tasks;
 using com.dallato.app.Po;
-using com.dallato.app.Api;
 using com.dallato.app.Dao;
 
-using Micron.Mobile.Pages.Util;
 using PCLStorage;
 namespace com.dallato.app.Service
 {

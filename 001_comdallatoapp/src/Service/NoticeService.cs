@@ -139,7 +139,7 @@ namespace com.dallato.app.Service
             }
             catch (Exception ex)
             {
-                return new DallatoResultBoolean() { statusCode = StatusCode.noticeConfirmError, statusMessage = ex.Message };
+                return new DallatoResultBoolean() { statusCode = StatusCode.Notice_确认收到通知失败, statusMessage = ex.Message };
             }
         }
 
@@ -162,10 +162,10 @@ namespace com.dallato.app.Service
         public async Task<DallatoResultObject> SendNotice(NoticeSendModel sendModel)
         {
             var res = await SendNotice_Server(sendModel);
-            if (res.statusCode == StatusCode.ok)
+            if (res.statusCode == StatusCode.CODE_成功)
             {
                 var notice = await GetNotice(res.data);
-                if (notice.statusCode == StatusCode.ok)
+                if (notice.statusCode == StatusCode.CODE_成功)
                 {
                     var msg = await ProjectMessageService.Instance.Notice_My(0, notice.data);
                     return msg;
@@ -196,7 +196,7 @@ namespace com.dallato.app.Service
             if (info == null)
             {
                 var notice = await GetNotice_Server(noticeId);
-                if (notice.statusCode == StatusCode.ok)
+                if (notice.statusCode == StatusCode.CODE_成功)
                 {
                     try
                     {
@@ -235,12 +235,12 @@ namespace com.dallato.app.Service
                         {
                             dao.UpdateOrInsert(notice2);
                         }
-                        ret.statusCode = StatusCode.ok;
+                        ret.statusCode = StatusCode.CODE_成功;
                         ret.data = notice2;
                     }
                     catch (Exception ex)
                     {
-                        ret.statusCode = StatusCode.noticeGetError;
+                        ret.statusCode = StatusCode.Notice_获取通知失败;
                         ret.statusMessage = ex.Message;
                     }
                     return ret;

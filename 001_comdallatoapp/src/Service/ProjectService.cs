@@ -248,7 +248,7 @@ namespace com.dallato.app.Service
             // The local copy is refreshed only when the server reports success. On any other
             // status the local row is left unchanged.
             var result = await ApiRestClient.Instance.RestClient.PostAsync<DallatoResultBoolean>(ApiPutProjectMember, member);
-            if (result.statusCode == StatusCode.Success)
+            if (result.statusCode == StatusCode.CODE_成功)
             {
                 // This fetches the member back from the server instead of saving the posted model,
                 // so the local row matches the server, including fields the server sets.
@@ -291,7 +291,7 @@ namespace com.dallato.app.Service
             // On success the project row is fetched again from the server. The false argument
             // leaves the member rows alone.
             var result = await PutProjectInfo_Server(info);
-            if (result.statusCode == StatusCode.Success)
+            if (result.statusCode == StatusCode.CODE_成功)
             {
                 await this.UpdateProjectInfo(info.id, false);
             }
@@ -367,7 +367,7 @@ namespace com.dallato.app.Service
                             return null;
                         }
                     }).Result;
-                    if (rr != null && rr.statusCode == StatusCode.Success && rr.data != null)
+                    if (rr != null && rr.statusCode == StatusCode.CODE_成功 && rr.data != null)
                     {
                         var project = rr.data;
                         // A project built from the server has member_count 0 and an empty qr_url.
@@ -660,12 +660,12 @@ namespace com.dallato.app.Service
                 // Newest request first. Any database failure is reported as
                 // ProjectJoinRequest_Query_Error instead of being thrown.
                 result.data = pjDao.TableQuery.OrderByDescending(m => m.request_time).Where(m => m.userid == userid).ToList();
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
                 return result;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectJoinRequest_Query_Error;
+                result.statusCode = StatusCode.Project_获取本地项目申请失败;
                 result.statusMessage = ex.Message;
                 return result;
             }
@@ -829,7 +829,7 @@ namespace com.dallato.app.Service
                 ProjectInfoDao pDao = new ProjectInfoDao();
                 pDao.UpdateOrInsert(po);
 
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
                 result.data = po;
                 // Members are refreshed before the change message is sent, so subscribers see the
                 // new member list.
@@ -843,7 +843,7 @@ namespace com.dallato.app.Service
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectClientLocal;
+                result.statusCode = StatusCode.Project_更新项目信息失败;
                 result.statusMessage = ex.Message;
                 return result;
             }
@@ -868,7 +868,7 @@ namespace com.dallato.app.Service
                 ClearProjectJoinRequests(projectId);
                 ClearProjectMembers(projectId);
                 result.data = po;
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
             }
 
             return result;
@@ -909,7 +909,7 @@ namespace com.dallato.app.Service
         {
             DallatoResult<ProjectMember> ret = new DallatoResult<ProjectMember>();
             var serverR = await GetProjectMember_Server(projectId, projectMemberId);
-            if (serverR.statusCode == StatusCode.Success)
+            if (serverR.statusCode == StatusCode.CODE_成功)
             {
                 var member = serverR.data;
                 var po = new ProjectMember()
@@ -933,7 +933,7 @@ namespace com.dallato.app.Service
                 ProjectMemberDao pmDao = new ProjectMemberDao();
                 pmDao.UpdateOrInsert(po);
                 ret.data = po;
-                ret.statusCode = StatusCode.Success;
+                ret.statusCode = StatusCode.CODE_成功;
                 // The member count changes when the member's status does.
                 UpdateProjectMemberCount(projectId);
                 // The cached view model holds the count and admin flag, so it is dropped when the
@@ -962,12 +962,12 @@ namespace com.dallato.app.Service
             if (pmInfo != null)
             {
                 result.data = pmInfo;
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
                 pmDao.Delete(pmInfo);
             }
             else
             {
-                result.statusCode = StatusCode.ProjectMember_Local_Error;
+                result.statusCode = StatusCode.Project_删除项目成员信息失败;
                 result.statusMessage = "删除项目成员信息失败,未找到成员数据";
             }
             return result;
@@ -1011,11 +1011,11 @@ namespace com.dallato.app.Service
 
                 UpdateProjectMemberCount(projectId);
 
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectMember_Local_Error;
+                result.statusCode = StatusCode.Project_更新项目成员信息失败;
                 result.statusMessage = ex.Message;
             }
             return result;
@@ -1054,12 +1054,12 @@ namespace com.dallato.app.Service
                 // Insert or replace by id, so calling this again for the same request doesn't make
                 // a duplicate.
                 pjDao.UpdateOrInsert(apiModel);
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
                 result.data = apiModel;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectJoinRequestClientLocal;
+                result.statusCode = StatusCode.Project_更新项目申请失败;
                 result.statusMessage = ex.Message;
             }
             return result;
@@ -1097,11 +1097,11 @@ namespace com.dallato.app.Service
                                     request_time = j.request_time
                                 }, true);
                 result.data = true;
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectJoinRequest_Local_Error;
+                result.statusCode = StatusCode.Project_更新项目申请失败;
                 result.statusMessage = ex.Message;
             }
             return result;
@@ -1122,12 +1122,12 @@ namespace com.dallato.app.Service
                 {
                     pjDao.Delete(apiModel);
                 }
-                result.statusCode = StatusCode.Success;
+                result.statusCode = StatusCode.CODE_成功;
                 result.data = true;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.ProjectJoinRequest_Local_Error;
+                result.statusCode = StatusCode.Project_删除项目加入申请信息失败;
                 result.statusMessage = ex.Message;
             }
             return result;
@@ -1143,7 +1143,7 @@ namespace com.dallato.app.Service
             var serverResult = await this.GetMyProjects_Server();
             // On a server failure the local cache is left as it is and the server's result is
             // returned.
-            if (serverResult.statusCode != StatusCode.Success)
+            if (serverResult.statusCode != StatusCode.CODE_成功)
             {
                 return serverResult;
             }
@@ -1178,7 +1178,7 @@ namespace com.dallato.app.Service
                 Logger.Debug("insert project member:" + pi.name);
                 Logger.Debug("insert project join request:" + pi.name);
             }
-            return new DallatoResultObject() { statusCode = StatusCode.Success };
+            return new DallatoResultObject() { statusCode = StatusCode.CODE_成功 };
         }
         /// <summary>
         /// 创建项目成员加入请求
@@ -1186,7 +1186,7 @@ namespace com.dallato.app.Service
         public async Task<DallatoResultLong> CreateProjectJoinRequest(CreateProjectJoinRequestModel joinRequest)
         {
             var createResult = await ApiRestClient.Instance.RestClient.PostAsync<DallatoResultLong>(ApiCreateProjectJoinRequest, joinRequest);
-            if (createResult.statusCode == StatusCode.Success)
+            if (createResult.statusCode == StatusCode.CODE_成功)
             {
                 // The new request is copied to the local database. Whatever that step returns, the
                 // caller gets the server's create result with the new id.

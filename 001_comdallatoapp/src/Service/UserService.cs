@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using com.dallato.app.Config;
 using XLabs.Serialization;
 using System.Linq;
 using XLabs.Ioc;
@@ -119,7 +118,7 @@ namespace com.dallato.app.Service
                 Logger.Debug(response.statusCode);
 
                 //如果登录成功，存储认证数据
-                if (response.statusCode == Model.StatusCode.Ok && response.data != null && response.data.Token != null)
+                if (response.statusCode == Model.StatusCode.CODE_成功 && response.data != null && response.data.Token != null)
                 {
 
                     //切换数据库
@@ -134,7 +133,7 @@ namespace com.dallato.app.Service
 
 					//预下载与当前用户相关的项目信息
 					var initProject = await ProjectService.Instance.Init();
-					if (initProject.statusCode != Model.StatusCode.Ok) {
+					if (initProject.statusCode != Model.StatusCode.CODE_成功) {
 
 						UserDialogs.Instance.HideLoading ();
 						UserDialogs.Instance.WarnToast ("项目信息初始化失败", initProject.statusMessage, 3000);
@@ -221,11 +220,11 @@ namespace com.dallato.app.Service
 				if(user!=null)
 				{
 					result.data = user.icon_id;
-					result.statusCode = Model.StatusCode.Ok;
+					result.statusCode = Model.StatusCode.CODE_成功;
 					return result;
 				}else{
 					result.data = 0;
-					result.statusCode = Model.StatusCode.UserNotFound;
+					result.statusCode = Model.StatusCode.UserService_用户不存在;
 					result.statusMessage = "用户不存在";
 					return result;
 				}
@@ -233,7 +232,7 @@ namespace com.dallato.app.Service
 			catch(Exception e)
 			{
 				result.data = 0;
-				result.statusCode = Model.StatusCode.ServerError;
+				result.statusCode = Model.StatusCode.UserService_获取头像失败;
 				result.statusMessage = e.Message;
 				return result;
 			}
@@ -259,7 +258,7 @@ namespace com.dallato.app.Service
 
             var rs = await this.PutUserInfo_Server(poUii);
 
-			if(rs.statusCode == Model.StatusCode.Ok)
+			if(rs.statusCode == Model.StatusCode.CODE_成功)
 			{
 				//更新成功后，要去服务器重新刷新一遍自身信息，并缓存
 				await this.UpdateUserInfo(poUii.user_id);
@@ -537,13 +536,13 @@ namespace com.dallato.app.Service
 			{
 				var create = await CreateUserJobs_Server (jobs);
 
-				if(create.statusCode == Model.StatusCode.Ok)
+				if(create.statusCode == Model.StatusCode.CODE_成功)
 				{
 					//更新客户端的userinfo的缓存
 					await UpdateUserInfo(userid);
 
 					result.data = true;
-					result.statusCode = Model.StatusCode.Ok;
+					result.statusCode = Model.StatusCode.CODE_成功;
 
 				}else{
 					result.data = false;
@@ -557,14 +556,14 @@ namespace com.dallato.app.Service
 				//更新已存在的工作经历
 				var update = await UpdateUserJobs_Server (jobs);
 
-				if(update.statusCode == Model.StatusCode.Ok)
+				if(update.statusCode == Model.StatusCode.CODE_成功)
 				{
 					//更新本地数据库中的缓存
 
 					await UpdateUserInfo(userid);
 
 					result.data = true;
-					result.statusCode = Model.StatusCode.Ok;
+					result.statusCode = Model.StatusCode.CODE_成功;
 
 				}else{
 					result.data = false;
@@ -593,13 +592,13 @@ namespace com.dallato.app.Service
 			{
 				var create = await CreateUserEdu_Server (edu);
 
-				if(create.statusCode == Model.StatusCode.Ok)
+				if(create.statusCode == Model.StatusCode.CODE_成功)
 				{
 					//更新客户端的userinfo的缓存
 					await UpdateUserInfo(userid);
 
 					result.data = true;
-					result.statusCode = Model.StatusCode.Ok;
+					result.statusCode = Model.StatusCode.CODE_成功;
 
 				}else{
 					result.data = false;
@@ -613,14 +612,14 @@ namespace com.dallato.app.Service
 				//更新已存在的教育经历
 				var update = await UpdateUserEdu_Server (edu);
 
-				if(update.statusCode == Model.StatusCode.Ok)
+				if(update.statusCode == Model.StatusCode.CODE_成功)
 				{
 					//更新本地数据库中的缓存
 
 					await UpdateUserInfo(userid);
 
 					result.data = true;
-					result.statusCode = Model.StatusCode.Ok;
+					result.statusCode = Model.StatusCode.CODE_成功;
 
 				}else{
 					result.data = false;
@@ -644,7 +643,7 @@ namespace com.dallato.app.Service
 		{
 			var rs = await UpdateUserEdu_Server (edu);
 
-			if(rs.statusCode == Model.StatusCode.Ok)
+			if(rs.statusCode == Model.StatusCode.CODE_成功)
 			{
 				//更新客户端的userinfo的缓存
 				await UpdateUserInfo (userId);
@@ -663,7 +662,7 @@ namespace com.dallato.app.Service
 		{
             var rs =  await this.DeleteUserEdu_Server(eduId);
 
-			if (rs.statusCode == Model.StatusCode.Ok) {
+			if (rs.statusCode == Model.StatusCode.CODE_成功) {
 				await UpdateUserInfo (rs.data);
 			}
 
@@ -679,7 +678,7 @@ namespace com.dallato.app.Service
 		{
             var rs = await this.DeleteUserJobs_Server(JobId);
 
-			if (rs.statusCode == Model.StatusCode.Ok) {
+			if (rs.statusCode == Model.StatusCode.CODE_成功) {
 				await UpdateUserInfo (rs.data);
 			}
 

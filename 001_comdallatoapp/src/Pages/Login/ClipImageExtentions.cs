@@ -67,7 +67,7 @@ namespace com.dallato.app.Pages.Login
 				string base64String = Convert.ToBase64String(imgData);
 				base64String = "data:image/jpeg;base64," + base64String;
 
-				result.statusCode = StatusCode.SUCCESS;
+				result.statusCode = StatusCode.CODE_成功;
 				result.data = base64String;
 				CallbackFunction("initImage", result);
 				

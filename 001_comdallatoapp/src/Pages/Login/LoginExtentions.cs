@@ -286,7 +286,7 @@ namespace com.dallato.app.Pages.Login
 
                         switch (result.statusCode)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.CODE_成功:
                                 UserDialogs.Instance.HideLoading();
                                 await Page.DisplayAlert("提示", "修改成功", "确认");
                                 LoadUrl("login.html");
@@ -327,7 +327,7 @@ namespace com.dallato.app.Pages.Login
 
                         switch (result.statusCode)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.CODE_成功:
 
                                 _token = result.data;
                                 // The per-user database must be switched before the services
@@ -435,7 +435,7 @@ namespace com.dallato.app.Pages.Login
                         switch (result.statusCode)
                         {
 
-                            case StatusCode.SUCCESS:
+                            case StatusCode.CODE_成功:
                                 // The token becomes the app's current session only after the
                                 // profile is saved, so an incomplete profile never logs the user
                                 // in.
@@ -561,7 +561,7 @@ namespace com.dallato.app.Pages.Login
 					}
 					try
 					{
-						MediaFile _file = null;
+						XLabs.Platform.Services.Media.MediaFile _file = null;
 						switch (fileAction)
 						{
 							case "拍照":
@@ -609,7 +609,7 @@ namespace com.dallato.app.Pages.Login
                                         string base64String = Convert.ToBase64String(myByteArray);
                                         base64String = "data:image/jpeg;base64," + base64String;
                                         DallatoResultObject result = new DallatoResultObject();
-                                        result.statusCode = StatusCode.SUCCESS;
+                                        result.statusCode = StatusCode.CODE_成功;
                                         result.data = base64String;
                                         CallbackFunction("pickimage_callback", result);
 

@@ -62,7 +62,7 @@ namespace com.dallato.app.Pages.Message
                 }
                 // If Page is not a HybridPage or has no TitleBar, the exception or null check here
                 // means no send command is attached.
-                var p = Page as HybridPage;
+                var p = Page as HybridPage.HybridPage;
                 _titleBar = p.TitleView as TitleBar;
                 var pmodel=ProjectService.Instance.GetCurrentProjectInfo();
                 if (_titleBar != null)
@@ -114,7 +114,7 @@ namespace com.dallato.app.Pages.Message
                                 // The loading dialog is hidden on every exit path, including the
                                 // catch below, so it is never left on screen.
                                 var result= await NoticeService.Instance.SendNotice(_sendModel);
-                                if (result.statusCode == StatusCode.Success)
+                                if (result.statusCode == StatusCode.CODE_成功)
                                 {
                                     UserDialogs.Instance.HideLoading();
                                     await Page.DisplayAlert("提示", "发送成功", "确定");
@@ -425,7 +425,7 @@ namespace com.dallato.app.Pages.Message
                                 {
                                     // media stays null when the user cancels the camera or
                                     // gallery, and then nothing is uploaded.
-                                    MediaFile media = null;
+                                    XLabs.Platform.Services.Media.MediaFile media = null;
                                     switch (action)
                                     {
                                         case "拍照":
@@ -469,7 +469,7 @@ namespace com.dallato.app.Pages.Message
                                             // deletion or preview.
                                             var result = new DallatoResultObject();
                                             result.data = new { id = iconUploadResult.Id };
-                                            result.statusCode = StatusCode.Success;
+                                            result.statusCode = StatusCode.CODE_成功;
                                             // The id is recorded only after a successful upload. A
                                             // failed upload throws into the catch, which only logs
                                             // it, so iconIds and the page stay consistent.

@@ -52,7 +52,7 @@ namespace com.dallato.app.Pages.Message
                 _lbConfirm = new Label() { TextColor = Color.White, HorizontalOptions = LayoutOptions.CenterAndExpand };
                 // A Notice with no extra_data is counted as one the user sent themselves; it can
                 // be revoked until op_status is set.
-                if (string.IsNullOrEmpty(message.extra_data) && message.type == (int)MessageType.Notice)
+                if (string.IsNullOrEmpty(message.extra_data) && message.type == (int)ProjectMessageService.MessageType.我创建的通知)
                 {
                     //草稿撤销发送过的
                     if (!message.op_status)
@@ -87,7 +87,7 @@ namespace com.dallato.app.Pages.Message
                             if (IsSubmiting) return;
                             IsSubmiting = true;
                             var result = await NoticeService.Instance.NoticeConfirm(message);
-                            if (result.statusCode == StatusCode.Success)
+                            if (result.statusCode == StatusCode.CODE_成功)
                             {
                                 ProjectMessageService.Instance.MessageConfirmed(message, true);
                             }
@@ -107,7 +107,7 @@ namespace com.dallato.app.Pages.Message
                             // copy by message id, only after the server succeeds.
                             var deleteResult = await NoticeService.Instance.DeleteNotice_Server(message.outer_id);
                             var result2 = deleteResult;
-                            if (result2.statusCode == StatusCode.Success)
+                            if (result2.statusCode == StatusCode.CODE_成功)
                             {
                                 ProjectMessageService.Instance.DeleteMessage(message.id);
 
@@ -171,7 +171,7 @@ namespace com.dallato.app.Pages.Message
                         comment.outer_type = (int)CommentType.Message;
 
                         var result = await CommentService.Instance.NewComment_Server(comment);
-                        if (result.statusCode == StatusCode.Success)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             // The returned comment is stored and sent back to the page, then the
                             // message is saved again so its state is refreshed.
@@ -215,7 +215,7 @@ namespace com.dallato.app.Pages.Message
                         temp.outer_type = (int)CommentType.Message;
                         temp.content = replyComment.content;
                         var result = await CommentService.Instance.NewComment_Server(temp);
-                        if (result.statusCode == StatusCode.Success)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             var comment = await CommentService.Instance.PutComment(result.data);
                             CallbackFunction("replyComment_callback", comment);
@@ -289,7 +289,7 @@ namespace com.dallato.app.Pages.Message
 
             var result = await NoticeService.Instance.GetNoticeUsers_Server(noticeInfo.id);
             var result2 = result;
-            if (result2.statusCode == StatusCode.Success)
+            if (result2.statusCode == StatusCode.CODE_成功)
             {
                 var users = result2.data;
                 // Splits recipients by the server's confirmed flag; the page labels these read and

@@ -84,7 +84,7 @@ namespace com.dallato.app.Pages.Message
                              // Local state is only marked confirmed after the server accepts, then
                              // reread so the page shows the stored copy.
                              var result = await NoticeService.Instance.NoticeConfirm(message);
-                             if (result.statusCode == StatusCode.Success)
+                             if (result.statusCode == StatusCode.CODE_成功)
                              {
                                  ProjectMessageService.Instance.MessageConfirmed(message, true);
                                  message=ProjectMessageService.Instance.GetMessage(messageId);
@@ -170,7 +170,7 @@ namespace com.dallato.app.Pages.Message
 
             foreach(var m in unMessage)
             {
-                if(m.type ==(int)MessageType.NoticeComment)
+                if(m.type ==(int)ProjectMessageService.MessageType.通知评论)
                 {
                     var temp = ProjectMessageService.Instance.GetNoticeMessageByNoticeId(m.outer_id);
                     m.transient_data = serializer.Serialize(temp);

@@ -64,7 +64,7 @@ namespace com.dallato.app.Pages.My
                     // Only id is set locally for an edit. On load, the fetched record replaces
                     // userEdu so the full entry is sent back.
                     var result = await UserService.Instance.PutUserEdu(userId, userEdu);
-                    if (result.statusCode == StatusCode.Success)
+                    if (result.statusCode == StatusCode.CODE_成功)
                     {
                         UserDialogs.Instance.HideLoading();
                         await Page.DisplayAlert("提示", "保存成功", "确定");
@@ -243,7 +243,7 @@ namespace com.dallato.app.Pages.My
                             var result =
                                 await
                                     UserService.Instance.DeleteUserEdu(long.Parse(data));
-                            if (result.statusCode == StatusCode.Success)
+                            if (result.statusCode == StatusCode.CODE_成功)
                             {
                                 await Page.DisplayAlert("提示", "删除成功", "确定");
                                 // Same order as saving: notify the parent, then close the page.

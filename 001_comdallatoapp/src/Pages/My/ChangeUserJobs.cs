@@ -58,7 +58,7 @@ namespace com.dallato.app.Pages.My
                         return;
                     }
                     var result = await UserService.Instance.PutUserJobs(userId, userJobs);
-                    if (result.statusCode == StatusCode.Success)
+                    if (result.statusCode == StatusCode.CODE_成功)
                     {
                         UserDialogs.Instance.HideLoading();
                         await Page.DisplayAlert("提示", "保存成功", "确定");
@@ -165,7 +165,7 @@ namespace com.dallato.app.Pages.My
                             var result =
                                 await
                                     UserService.Instance.DeleteUserJobs(long.Parse(data));
-                            if (result.statusCode == StatusCode.Success)
+                            if (result.statusCode == StatusCode.CODE_成功)
                             {
                                 await Page.DisplayAlert("提示", "删除成功", "确定");
                                 DoCloseEventHandler();

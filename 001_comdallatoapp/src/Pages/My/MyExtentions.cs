@@ -109,7 +109,7 @@ namespace com.dallato.app.Pages.My
 					
 					UserDialogs.Instance.ShowLoading();
 						var resobj1 = await ProjectService.Instance.Init ();
-					if(resobj1.statusCode!=StatusCode.success)
+					if(resobj1.statusCode!=StatusCode.CODE_成功)
 					{
 						UserDialogs.Instance.WarnToast("项目信息初始化失败",resobj1.statusMessage,3000);
 						break;
@@ -279,15 +279,15 @@ namespace com.dallato.app.Pages.My
 									if (_iconFile != null) {
 										var imageBytes = await DependencyService.Get<IImageResizer> ().ResizeImage (_iconFile, 400, 400);
 										var mediaService = Service.MediaFileService.Instance;
-										var ret = await mediaService.Upload ("icon.jpg", imageBytes);
+										var ret = await mediaService.Upload ("icon.jpg", imageBytes, 0);
 
 										var ui = await  Service.UserService.Instance.GetUserIntro (Service.UserService.Instance.CurrentUserId);
 										ui.icon_id = ret.Id;
 										var reso = await Service.UserService.Instance.PutUserInfo (ui);
-										if (reso.statusCode == StatusCode.success) {
+										if (reso.statusCode == StatusCode.CODE_成功) {
 											var resobj = new DallatoResultString ();
 											resobj.data = ret.Id.ToString ();
-											resobj.statusCode = StatusCode.success;
+											resobj.statusCode = StatusCode.CODE_成功;
 											// The page receives the new icon id only after the
 											// profile save succeeds.
 											CallbackFunction ("editIcon_callback", ret.Id);												
@@ -392,7 +392,7 @@ namespace com.dallato.app.Pages.My
 						userInfo.area_address =data;
 						
 						var res=await Service.UserService.Instance.PutUserInfo(userInfo);
-						if(res.statusCode==StatusCode.success)
+						if(res.statusCode==StatusCode.CODE_成功)
 						{
 							var resobj = new DallatoResultString();
 							// The page is sent the address as stored in userInfo, and only after

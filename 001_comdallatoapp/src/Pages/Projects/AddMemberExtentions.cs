@@ -113,7 +113,7 @@ namespace com.dallato.app.Pages.Projects
 							member.phoneNumber = long.Parse(phoneNum);
 							var response = await ProjectService.Instance.InvitationMember_Server ( member );
 							var result = response ;
-							if ( result.statusCode == com.dallato.app.Model.StatusCode.Ok )
+							if ( result.statusCode == com.dallato.app.Model.StatusCode.CODE_成功 )
 							{
 								
 								// Local member data is refreshed only after the server accepts the

@@ -70,7 +70,7 @@ namespace com.dallato.app.Pages.Projects
 
                         var result = await ProjectService.Instance.CreateProjectJoinRequest(joinRequest);
 
-                        if (result.statusCode == StatusCode.SUCCESS)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             await Page.DisplayAlert("提示", "您的申请已提交", "确认");
 
@@ -111,7 +111,7 @@ namespace com.dallato.app.Pages.Projects
                     }
 
                     var result = await ProjectService.Instance.QueryProjectByName_Server(data);
-                    if (result.statusCode == StatusCode.SUCCESS)
+                    if (result.statusCode == StatusCode.CODE_成功)
                     {
                         CallbackFunction("queryJoin_callback", result.data);
 
@@ -147,7 +147,7 @@ namespace com.dallato.app.Pages.Projects
             {
                 // Called synchronously on load, unlike the other service calls here.
                 var result = ProjectService.Instance.GetMyJoinRequests(UserService.Instance.CurrentUserId);
-                if (result.statusCode == StatusCode.SUCCESS)
+                if (result.statusCode == StatusCode.CODE_成功)
                 {
                     List<JoinRequestWidthName> joinRequest = new List<JoinRequestWidthName>();
                     foreach(var item in result.data)

@@ -14,7 +14,6 @@ using XLabs.Serialization;
 using XLabs.Platform.Device;
 using XLabs.Platform.Services.Media;
 using com.dallato.app.Po;
-using com.dallato.app.Po.Project;
 using Acr.UserDialogs;
 using System.Runtime.CompilerServices;
 
@@ -103,7 +102,7 @@ namespace com.dallato.app.Pages.Projects
                     _createProject.projectMember.name = userIntro.name;
                     var createProjectResult = await ProjectService.Instance.CreateProject_Server(_createProject);
 
-                    if (createProjectResult.statusCode != StatusCode.success)
+                    if (createProjectResult.statusCode != StatusCode.CODE_成功)
                     {
                         IsSubmiting = false;
                         UserDialogs.Instance.HideLoading();
@@ -117,7 +116,7 @@ namespace com.dallato.app.Pages.Projects
                     var updateResult = await ProjectService.Instance.UpdateProjectInfo(createProjectResult.data, true);
 
 
-                    if (updateResult.statusCode == StatusCode.success)
+                    if (updateResult.statusCode == StatusCode.CODE_成功)
                     {
                         // The new project becomes current only when the update succeeds.
                         ProjectService.Instance.ChangeCurrentProject(updateResult.data.id);
@@ -186,7 +185,7 @@ namespace com.dallato.app.Pages.Projects
 
                     try
                     {
-                        MediaFile file = null;
+                        XLabs.Platform.Services.Media.MediaFile file = null;
                         switch (action)
                         {
                             case "示例图片":
@@ -219,7 +218,7 @@ namespace com.dallato.app.Pages.Projects
 
                                 if (_iconFile != null)
                                 {
-                                    var imgBytes = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, maxWidthOrHeight: 400, maxHeight: 400);
+                                    var imgBytes = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, maxWidth: 400, maxHeight: 400);
                                     // 7 is passed through unchanged to the upload service.
                                     AttachmentModel attch = await MediaFileService.Instance.Upload("icon.jpg", imgBytes, 7, null);
                                     _createProject.project.icon_id = attch.Id;

@@ -127,7 +127,7 @@ namespace com.dallato.app.Pages.Projects
                     projectJoinModel.phoneNumber = UserService.Instance.CurrentUserPhone;
                     projectJoinModel.userName = _userInfo.name;
                     DallatoResultLong result = await ProjectService.Instance.CreateProjectJoinRequest(projectJoinModel);
-                    if (result.statusCode == StatusCode.Success)
+                    if (result.statusCode == StatusCode.CODE_成功)
                     {
                         await Page.DisplayAlert("提示", "项目申请成功，请耐心等待审核", "确定");
                         // The page closes only when the request succeeds. On failure it stays open

@@ -88,7 +88,7 @@ namespace com.dallato.app.Pages.Projects
 
 						Logger.Debug ( result.ToString () );
 						Logger.Debug ( result.data.ToString () );
-						if ( result.statusCode == com.dallato.app.Model.StatusCode.Ok )
+						if ( result.statusCode == com.dallato.app.Model.StatusCode.CODE_成功 )
 						{
 							CallbackFunction ( "dialPhone_callback", result.statusCode );
 						}

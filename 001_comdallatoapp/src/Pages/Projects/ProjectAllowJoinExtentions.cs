@@ -5,8 +5,6 @@ using com.dallato.app.Po;
 using System.Linq;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Service;
-using com.dallato.app.Service.WebService;
-using com.dallato.app.Service.DataStores;
 using Acr.UserDialogs;
 using com.dallato.app.Service.Api;
 
@@ -73,7 +71,7 @@ namespace com.dallato.app.Pages.Projects
 							return;
 						}
 						var result = await ProjectService.Instance.AllowJoin_Server(allowJoin);
-						if (result.statusCode == Model.StatusCode.成功) {
+						if (result.statusCode == Model.StatusCode.CODE_成功) {
 							// The local member list is updated from the returned data before the
 							// message is confirmed and the page closes.
 							await ProjectService.Instance.UpdateProjectMember(_joinRequest.project_id, result.data);

@@ -8,7 +8,6 @@ using Acr.UserDialogs;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Pages.Message;
-using com.dallato.app.Helpers;
 
 namespace com.dallato.app.Pages.Projects
 {

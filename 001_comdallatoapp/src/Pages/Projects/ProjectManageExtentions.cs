@@ -1,6 +1,5 @@
 using System;
 using com.dallato.app.Model;
-using com.dallato.app.Model.Notice;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Po;
 using com.dallato.app.Service;
@@ -45,7 +44,7 @@ namespace com.dallato.app.Pages.Projects
 						try
 						{
 							var result = await ProjectService.Instance.PutProjectInfo(_projectInfo);
-							if (result.statusCode == StatusCode.Ok)
+							if (result.statusCode == StatusCode.CODE_成功)
 							{
 								// The page closes only on success; other status codes leave it
 								// open with no message.
@@ -185,7 +184,7 @@ namespace com.dallato.app.Pages.Projects
 
 						try
 						{
-							MediaFile file = null;
+							XLabs.Platform.Services.Media.MediaFile file = null;
 							switch ( action )
 							{
 								case "示例图片":

@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Pages.Message;
-using com.dallato.app.Helpers;
 
 namespace com.dallato.app.Pages.Projects
 {
@@ -39,7 +38,7 @@ namespace com.dallato.app.Pages.Projects
             _projectMember = pm;
             ShowLoading = false;
             try {
-                _titleBar = (Page as HybridPage) .TitleView as TitleBar;
+                _titleBar = (Page as HybridPage.HybridPage) .TitleView as TitleBar;
                 if (_titleBar != null) {
                     _titleBar.RightCommand = new Command(async () =>
                     {
@@ -47,7 +46,7 @@ namespace com.dallato.app.Pages.Projects
                         // popped only after the server reports NoError.
                         _projectMember.update_time = DateTime.Now;
                         var result = await ProjectService.Instance.PutProjectMember(_projectMember);
-                        if (result.statusCode != StatusCode.NoError) {
+                        if (result.statusCode != StatusCode.CODE_成功) {
                             UserDialogs.Instance.WarnToast("错误", result.statusMessage, 3000);
                         } else {
                             DoCloseEventHandler();

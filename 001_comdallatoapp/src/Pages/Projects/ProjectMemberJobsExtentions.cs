@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Pages.Message;
-using com.dallato.app.Helpers;
 
 namespace com.dallato.app.Pages.Projects
 {
@@ -53,7 +52,7 @@ namespace com.dallato.app.Pages.Projects
             }
             ShowLoading = false;
             try {
-                _titleBar = (Page as HybridPage) .TitleView as TitleBar;
+                _titleBar = (Page as HybridPage.HybridPage) .TitleView as TitleBar;
                 if (_titleBar != null) {
                     _titleBar.RightCommand = new Command(async () =>
                     {

@@ -8,7 +8,6 @@ using Acr.UserDialogs;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Pages.Message;
-using com.dallato.app.Helpers;
 
 namespace com.dallato.app.Pages.Projects
 {
@@ -34,7 +33,7 @@ namespace com.dallato.app.Pages.Projects
             Page.Appearing += Page_Appearing;
             try {
                 _projectInfo = ProjectService.Instance.GetProject(_projectId, false, false);
-                _titleBar = (Page as HybridPage) .TitleView as TitleBar;
+                _titleBar = (Page as HybridPage.HybridPage) .TitleView as TitleBar;
                 if (_titleBar != null) {
                     // A failed project lookup is swallowed here, leaving _projectInfo null, which
                     // Reload then dereferences.

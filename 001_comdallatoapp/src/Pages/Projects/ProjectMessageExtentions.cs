@@ -15,7 +15,6 @@ using com.dallato.app.ViewModel.Project;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Pages.Message;
 using com.dallato.app.Pages.My;
-using com.dallato.app.Service.Api.Sync.Models;
 
 namespace com.dallato.app.Pages.Projects
 {
@@ -80,7 +79,7 @@ namespace com.dallato.app.Pages.Projects
                         // The server only returns the new comment's id, so PutComment fetches the
                         // full record before it is handed back to the page.
                         DallatoResultLong result = await CommentService.Instance.NewComment_Server(comment);
-                        if (result.statusCode == StatusCode.SUCCESS)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             var t = await CommentService.Instance.PutComment(result.data);
                             CommentInfo commentModel = t;
@@ -125,7 +124,7 @@ namespace com.dallato.app.Pages.Projects
                         comment.content = rpc.content;
 
                         DallatoResultLong result = await CommentService.Instance.NewComment_Server(comment);
-                        if (result.statusCode == StatusCode.SUCCESS)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             var t = await CommentService.Instance.PutComment(result.data);
                             CommentInfo commentModel = t;
@@ -194,7 +193,7 @@ namespace com.dallato.app.Pages.Projects
                         if (message != null)
                         {
                             var result = await NoticeService.Instance.NoticeConfirm(message);
-                            if (result.statusCode == StatusCode.SUCCESS)
+                            if (result.statusCode == StatusCode.CODE_成功)
                             {
                                 // The local copy is marked confirmed only after the server
                                 // accepts, so a failed call leaves it unconfirmed.
@@ -230,7 +229,7 @@ namespace com.dallato.app.Pages.Projects
                         // throws and is shown as a toast.
                         var message = ProjectMessageService.Instance.GetMessage(messageId);
                         var result = await NoticeService.Instance.DeleteNotice_Server(message.outer_id);
-                        if (result.statusCode == StatusCode.SUCCESS)
+                        if (result.statusCode == StatusCode.CODE_成功)
                         {
                             // The server revokes the notice by outer_id, while the local delete
                             // uses the message's own id.
@@ -445,7 +444,7 @@ namespace com.dallato.app.Pages.Projects
 
                 var result = await NoticeService.Instance.GetNoticeUsers_Server(notice.id);
                 List<notice_user> users = new List<notice_user>();
-                if (result.statusCode == StatusCode.SUCCESS)
+                if (result.statusCode == StatusCode.CODE_成功)
                 {
                     users = result.data;
                     // Counts are cast to short, so more than 32767 users would wrap.
@@ -493,7 +492,7 @@ namespace com.dallato.app.Pages.Projects
                 // before anything is shown.
                 var result = await NoticeService.Instance.GetNoticeUsers_Server(notice.id);
                 List<notice_user> users = new List<notice_user>();
-                if (result.statusCode == StatusCode.SUCCESS)
+                if (result.statusCode == StatusCode.CODE_成功)
                 {
                     users = result.data;
 

@@ -4,15 +4,10 @@ using Acr.UserDialogs;
 using com.dallato.app.Model;
 using com.dallato.app.Po;
 using com.dallato.app.Pages.Projects;
-using com.dallato.app.Pages.ProjectInfo;
 using com.dallato.app.Service;
 using com.dallato.app.Service.Api;
 using com.dallato.app.Service.Api.Sync;
-using com.dallato.app.Util;
 using com.dallato.app.ViewModel.Project;
-using com.dallato.app.ViewModel.User;
-using com.dallato.app.Widget;
-using com.dallato.app.Widget.Project;
 using XLabs.Ioc;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -141,13 +136,13 @@ namespace com.dallato.app.Pages.Projects
                             {
                                 var projectInfo = await ProjectService.Instance.ScanningQrCode_Server(qrCode);
 
-                                if (projectInfo.statusCode == StatusCode.Success)
+                                if (projectInfo.statusCode == StatusCode.CODE_成功)
                                 {
                                     // The scanned project is stored locally before its detail page
                                     // opens. Members are not synced at this point.
-                                    await ProjectService.Instance.UpdateProjectInfo(projectInfo.data, syncMember: false);
+                                    await ProjectService.Instance.UpdateProjectInfo(projectInfo.data, updateMembers: false);
 
-                                    DetailProjectExtentions pPage = new DetailProjectExtentions(projectInfo.data, action: "addJoin");
+                                    DetailProjectExtentions pPage = new DetailProjectExtentions(projectInfo.data, mode: "addJoin");
 
                                     AppHelper.PushPage(pPage.Page);
                                 }
@@ -374,7 +369,7 @@ namespace com.dallato.app.Pages.Projects
             // created.
             TabIndex = 2;
             if (_messageExtention != null)
-                _messageExtention.OpenNotice(message);
+                _messageExtention.OpenNotice(message, true);
         }
 
         /// <summary>
@@ -384,7 +379,7 @@ namespace com.dallato.app.Pages.Projects
         {
             TabIndex = 2;
             if (_messageExtention != null)
-                _messageExtention.OpenJoinRequest(message);
+                _messageExtention.OpenJoinRequest(message, true);
         }
 
         private void TransTab(bool animation = true)

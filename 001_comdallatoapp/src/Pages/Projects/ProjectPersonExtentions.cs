@@ -1,4 +1,3 @@
-using com.dallato.app.Po.Project;
 using com.dallato.app.ViewModel.Project;
 using System;
 using System.Collections.Generic;

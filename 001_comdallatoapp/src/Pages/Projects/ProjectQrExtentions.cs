@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using com.dallato.app.Pages.HybridPage;
 using com.dallato.app.Service;
 using ZXing;
-using ZXing.Net.Mobile.Forms;
 
 namespace com.dallato.app.Pages.Projects
 {

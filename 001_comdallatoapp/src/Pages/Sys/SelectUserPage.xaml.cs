@@ -2,7 +2,6 @@ using com.dallato.app.Pages.Projects;
 using com.dallato.app.Service;
 using Xamarin.Forms;
 using com.dallato.app.Model;
-using com.dallato.app.Service.WebService;
 using com.dallato.app.Pages.My;
 using com.dallato.app.Po;
 

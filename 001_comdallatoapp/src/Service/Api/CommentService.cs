@@ -52,7 +52,7 @@ namespace com.dallato.app.Service.Api
                 if (co == null)
                 {
                     var result = await GetComment_Server(commentId);
-                    if (result.statusCode == StatusCode.成功 && result.data != null)
+                    if (result.statusCode == StatusCode.CODE_成功 && result.data != null)
                     {
                         var data = result.data;
                         var commentInfo = new CommentInfo
@@ -105,7 +105,7 @@ namespace com.dallato.app.Service.Api
         {
             var result = new DallatoResult<CommentInfo>();
             result.data = await PutComment(commentId);
-            result.statusCode = StatusCode.成功;
+            result.statusCode = StatusCode.CODE_成功;
             return result;
         }
 
@@ -126,18 +126,18 @@ namespace com.dallato.app.Service.Api
                     var back = await GetComments_Server(outer_id);
                     // With an empty local list this count check passes for any non-empty server
                     // reply.
-                    if (back.statusCode == StatusCode.成功 && back.data.Count != result.data.Count)
+                    if (back.statusCode == StatusCode.CODE_成功 && back.data.Count != result.data.Count)
                     {
                         foreach (var item in back.data)
                             result.data.Add(await PutComment(item.id));
                     }
                 }
 
-                result.statusCode = StatusCode.成功;
+                result.statusCode = StatusCode.CODE_成功;
             }
             catch (Exception ex)
             {
-                result.statusCode = StatusCode.网络异常地址;
+                result.statusCode = StatusCode.Comment_获取指定评论失败;
                 result.statusMessage = ex.Message;
                 Logger.Debug(ex.Message);
             }

@@ -2,7 +2,6 @@ using com.dallato.app.Model;
 using com.dallato.app.Model.XgPush;
 using com.dallato.app.Po;
 using com.dallato.app.Service;
-using com.dallato.app.Validation;
 using System;
 using System.Threading.Tasks;
 using XLabs.Ioc;
@@ -121,20 +120,20 @@ namespace com.dallato.app.Service.Api
             {
                 return new DallatoResultBoolean()
                 {
-                    statusCode = StatusCode.success
+                    statusCode = StatusCode.CODE_成功
                 };
             }
             else
             {
                 RegisterTokenModel token = new RegisterTokenModel()
                 {
-                    Platform = Device.OnPlatform<PlatformType>(PlatformType.iOS, PlatformType.Android, PlatformType.Android),
+                    Platform = (byte)Device.OnPlatform<PlatformType>(PlatformType.iOS_生产环境, PlatformType.Android, PlatformType.Android),
                     Token = AppHelper.XgToken
                 };
                 // The token is stored locally only after the server confirms the bind, so a failed
                 // bind leaves the previous stored token in place.
                 var result = await RegisterToken_Server(token);
-                if (result.statusCode == StatusCode.success)
+                if (result.statusCode == StatusCode.CODE_成功)
                 {
                     CurrentXgToken = AppHelper.XgToken;
                 }

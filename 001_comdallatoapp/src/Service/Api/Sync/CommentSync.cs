@@ -2,7 +2,6 @@ using com.dallato.app.Model;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Po;
 using com.dallato.app.Service;
-using com.dallato.app.Validation;
 using System;
 using System.Threading.Tasks;
 
@@ -18,9 +17,9 @@ namespace com.dallato.app.Service.Api.Sync
         {
             switch (syncType)
             {
-                case SyncLogSubCategoryType.创建通知评论:
+                case SyncLogSubCategoryType.新建评论:
                     var result = await CommentService.Instance.GetComment(mainId);
-                    if (result.statusCode == StatusCode.success)
+                    if (result.statusCode == StatusCode.CODE_成功)
                     {
                         // The comment is stored locally before the notice is fetched, so it is
                         // saved even when no message is raised for it.
@@ -34,7 +33,7 @@ namespace com.dallato.app.Service.Api.Sync
                         {
                             return new DallatoResultObject()
                             {
-                                statusCode = StatusCode.success
+                                statusCode = StatusCode.CODE_成功
                             };
                         }
                     }
@@ -44,7 +43,7 @@ namespace com.dallato.app.Service.Api.Sync
             }
             return new DallatoResultObject()
             {
-                statusCode = StatusCode.error,
+                statusCode = StatusCode.Sync_未找到匹配的同步处理器,
                 statusMessage = "未找到匹配的同步处理器"
             };
         }

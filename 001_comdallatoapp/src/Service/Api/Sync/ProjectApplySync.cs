@@ -17,19 +17,19 @@ namespace com.dallato.app.Service.Api.Sync
         {
             switch (syncType)
             {
-                case SyncLogSubCategoryType.撤消项目加入申请:
+                case SyncLogSubCategoryType.项目加入申请删除:
                     //删除records
                     return await ProjectService.Instance.DeleteProjectJoinRequest(mainId, subId);
-                case SyncLogSubCategoryType.创建项目加入申请:
+                case SyncLogSubCategoryType.项目加入申请新增:
                     // If storing the join request fails, that result is returned and no message is
                     // created.
                     var newMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
-                    if (newMessageResult.statusCode != StatusCode.success)
+                    if (newMessageResult.statusCode != StatusCode.CODE_成功)
                         return newMessageResult;
                     return await ProjectMessageService.Instance.JoinRequest_New(syncLogId, newMessageResult.data, logCreateTime);
-                case SyncLogSubCategoryType.同意项目加入申请:
+                case SyncLogSubCategoryType.项目加入申请通过:
                     var allowedMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
-                    if (allowedMessageResult.statusCode != StatusCode.success)
+                    if (allowedMessageResult.statusCode != StatusCode.CODE_成功)
                         return allowedMessageResult;
                     //删除本地申请信息
                     await ProjectMessageService.Instance.ClearJoinRequest(mainId, subId);
@@ -37,7 +37,7 @@ namespace com.dallato.app.Service.Api.Sync
             }
             return new DallatoResultObject()
             {
-                statusCode = StatusCode.error,
+                statusCode = StatusCode.Sync_未找到匹配的同步处理器,
                 statusMessage = "未找到匹配的同步处理器"
             };
         }

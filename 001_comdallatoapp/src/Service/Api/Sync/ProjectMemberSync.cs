@@ -1,7 +1,6 @@
 using com.dallato.app.Model;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Po;
-using com.dallato.app.Service.Store;
 using System;
 using System.Threading.Tasks;
 
@@ -21,40 +20,40 @@ namespace com.dallato.app.Service.Api.Sync
         {
           switch(syncType)
             {
-              case SyncLogSubCategoryType.AddMember:
+              case SyncLogSubCategoryType.项目成员新增:
                    {
                                  // Member_New receives the member returned by this update, so a
                                  // failed update must stop here before any message is created.
                                  var rets = await ProjectService.Instance.UpdateProjectMember(mainId, subId);
-                                 if (rets.statusCode != StatusCode.OK) return rets;
+                                 if (rets.statusCode != StatusCode.CODE_成功) return rets;
                                   return await ProjectMessageService.Instance.Member_New(syncLogId, rets.data, logCreateTime);
                    }
-              case SyncLogSubCategoryType.UpdateMember:
+              case SyncLogSubCategoryType.项目成员修改:
                    {
                                  // Updates change local data only and create no project message.
                                  var rets = await ProjectService.Instance.UpdateProjectMember(mainId, subId);
                                  return rets;
                    }
-              case SyncLogSubCategoryType.DeleteMember:
+              case SyncLogSubCategoryType.项目成员删除:
                    {
                                  // Delete and quit both remove the member locally and differ only
                                  // in the kind of message created afterwards.
                                  var rets = await ProjectService.Instance.DeleteProjectMember(mainId, subId);
-                                 if (rets.statusCode != StatusCode.OK) return rets;
+                                 if (rets.statusCode != StatusCode.CODE_成功) return rets;
                                   return await ProjectMessageService.Instance.Member_Delete(syncLogId, rets.data, logCreateTime);
                    }
-              case SyncLogSubCategoryType.QuitMember:
+              case SyncLogSubCategoryType.项目成员退出:
                    {
                                  var rets = await ProjectService.Instance.DeleteProjectMember(mainId, subId);
-                                 if (rets.statusCode != StatusCode.OK) return rets;
+                                 if (rets.statusCode != StatusCode.CODE_成功) return rets;
                                   return await ProjectMessageService.Instance.Member_Quit(syncLogId, rets.data, logCreateTime);
                    }
-               case SyncLogSubCategoryType.InviteJoin_Accept:
+               case SyncLogSubCategoryType.项目成员_被加入项目:
                    {
                                 // The project itself is refreshed before its member list, so the
                                 // member lookup below runs against current project data.
                                 var rets = await ProjectService.Instance.UpdateProjectInfo(mainId, false);
-                                if (rets.statusCode != StatusCode.OK) return rets; 
+                                if (rets.statusCode != StatusCode.CODE_成功) return rets; 
                                 // The status of this member refresh is not checked; it is returned
                                 // only when the accepted user is not found locally.
                                 var ret = await ProjectService.Instance.UpdateProjectMembers(mainId);
@@ -67,7 +66,7 @@ namespace com.dallato.app.Service.Api.Sync
             } 
             // Any sub category not handled above ends with UN_KNOW_SYNC_ACTION so the caller can
             // tell it apart from a failed apply.
-            return new DallatoResultObject { statusCode= StatusCode.UN_KNOW_SYNC_ACTION, statusMessage="未找到匹配的同步处理器" };
+            return new DallatoResultObject { statusCode= StatusCode.Sync_未找到匹配的同步处理器, statusMessage="未找到匹配的同步处理器" };
 
         }
     }

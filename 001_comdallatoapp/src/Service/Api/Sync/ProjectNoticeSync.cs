@@ -1,7 +1,6 @@
 using com.dallato.app.Model;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Po;
-using com.dallato.app.Service.Store;
 using System;
 using System.Threading.Tasks;
 
@@ -17,29 +16,29 @@ namespace com.dallato.app.Service.Api.Sync
         {
              switch(syncType)
             {
-                     case SyncLogSubCategoryType.UpdateNotice:
+                     case SyncLogSubCategoryType.通知创建:
                            {
                                // The notice is fetched before the message is built, because
                                // Notice_New needs the notice data rather than only its id.
                                var ret = await NoticeService.Instance.GetNotice(mainId, true);
-                            if (ret.statusCode == StatusCode.OK)
+                            if (ret.statusCode == StatusCode.CODE_成功)
                                 return await ProjectMessageService.Instance.Notice_New(syncLogId, ret.data, subId, logCreateTime);
                             else return ret;
                            }
-                     case SyncLogSubCategoryType.NoticeSend:
+                     case SyncLogSubCategoryType.通知发送完成:
                                {
                                    return await ProjectMessageService.Instance.Notice_Sended(mainId, subId);
                                }
                       // The confirming user is recorded on the notice first; the confirmed message
                       // is created afterwards.
-                      case SyncLogSubCategoryType.NoticeConfirmAdd:
+                      case SyncLogSubCategoryType.通知确认:
                          {
                                     // This call's result is not checked, so the confirmed message
                                     // is created even if it does not take effect.
                                     ProjectMessageService.Instance.Notice_Confirmed_AddUser(mainId, subId);
                                  return  await ProjectMessageService.Instance.Notice_Confirmed(syncLogId, mainId, subId, logCreateTime);
                          }
-                      case SyncLogSubCategoryType.NoticeConfirmMy:
+                      case SyncLogSubCategoryType.通知确认_本人:
                          {
                               ProjectMessageService.Instance.Notice_Confirmed_MyConfirm(mainId);
                               // The break leads to the fallback below, so a NoticeConfirmMy record
@@ -48,7 +47,7 @@ namespace com.dallato.app.Service.Api.Sync
                          }
 
              } 
-         return new DallatoResultObject { statusCode= StatusCode.UN_KNOW_SYNC_ACTION, statusMessage="未找到匹配的同步处理器" };
+         return new DallatoResultObject { statusCode= StatusCode.Sync_未找到匹配的同步处理器, statusMessage="未找到匹配的同步处理器" };
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using com.dallato.app.Model;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Po;
-using com.dallato.app.Service.Store;
 
 namespace com.dallato.app.Service.Api.Sync
 {
@@ -16,24 +15,24 @@ namespace com.dallato.app.Service.Api.Sync
         { 
             switch(syncType)
             {
-                case SyncLogSubCategoryType.UpdateProject_INFO:
+                case SyncLogSubCategoryType.项目修改:
                     {
                         var ret = await ProjectService.Instance.UpdateProjectInfo(mainId, false);
                         return ret;
                     }  
-                case SyncLogSubCategoryType.DeleteProject_INFO:
+                case SyncLogSubCategoryType.项目删除:
                     {
                         var ret = await ProjectService.Instance.DeleteProjectInfo(mainId);
                         return ret;
                     }
                 // A member-list change reloads the project information, the same call used for
                 // UpdateProject_INFO.
-                case SyncLogSubCategoryType.UpdateProject_MemberList:
+                case SyncLogSubCategoryType.项目新增:
                     {
                         return await ProjectService.Instance.UpdateProjectInfo(mainId, false);
                     }
             }
-            return new DallatoResultObject { statusCode= StatusCode.UN_KNOW_SYNC_ACTION, statusMessage="未找到匹配的同步处理器" };
+            return new DallatoResultObject { statusCode= StatusCode.Sync_未找到匹配的同步处理器, statusMessage="未找到匹配的同步处理器" };
 
         }
     }

@@ -2,7 +2,6 @@ using com.dallato.app.Dao;
 using com.dallato.app.Model;
 using com.dallato.app.Model.Po;
 using com.dallato.app.Po;
-using com.dallato.app.Validation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +77,7 @@ namespace com.dallato.app.Service.Api.Sync
             _processers.Add(SyncLogMainCategoryType.评论, new CommentSync());
             _processers.Add(SyncLogMainCategoryType.通知, new ProjectNoticeSync());
             _processers.Add(SyncLogMainCategoryType.项目, new ProjectSync());
-            _processers.Add(SyncLogMainCategoryType.加入项目申请, new ProjectApplySync());
+            _processers.Add(SyncLogMainCategoryType.项目加入申请, new ProjectApplySync());
             _processers.Add(SyncLogMainCategoryType.项目成员, new ProjectMemberSync());
         }
 
@@ -194,7 +193,7 @@ namespace com.dallato.app.Service.Api.Sync
                 // The count is read before statusCode is checked, so an error response with null
                 // data throws and ends in the catch.
                 resultCount = result.data.Count;
-                if(result.statusCode == StatusCode.success)
+                if(result.statusCode == StatusCode.CODE_成功)
                 {
                     foreach (var item in result.data)
                     {
@@ -248,7 +247,7 @@ namespace com.dallato.app.Service.Api.Sync
                     var re = await _processers[(SyncLogMainCategoryType)item.main_category].Process(
                         item.id,
                         (SyncLogSubCategoryType)item.sub_category, item.main_object_id, item.sub_object_id, item.create_time);
-                    if (re.statusCode != StatusCode.success)
+                    if (re.statusCode != StatusCode.CODE_成功)
                     {
                         //记录错误
                         result.FailedCount++;
