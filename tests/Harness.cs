@@ -157,3 +157,15 @@ public sealed class PhoneApp : IDisposable
             process.Kill(true);
     }
 }
+
+public static class Photo
+{
+    /// <summary>An image file the camera or photo library can answer with, and its data URI as a crop sends it.</summary>
+    public static (string Path, string DataUri) Make()
+    {
+        var path = Path.Combine(Path.GetTempPath(), "dallato-photo-" + Guid.NewGuid().ToString("N") + ".png");
+        var qr = new QRCoder.PngByteQRCode(new QRCoder.QRCodeGenerator().CreateQrCode("photo", QRCoder.QRCodeGenerator.ECCLevel.L)).GetGraphic(4);
+        File.WriteAllBytes(path, qr);
+        return (path, "data:image/jpeg;base64," + Convert.ToBase64String(qr));
+    }
+}

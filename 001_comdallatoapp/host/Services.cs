@@ -1,6 +1,7 @@
 // The app's platform services, as the platform project provides them on a phone.
 using System.Security.Cryptography;
 using System.Text;
+using com.dallato.app.Pages.Login;
 using com.dallato.app.Service;
 using Dallato.Phone;
 using SkiaSharp;
@@ -87,8 +88,14 @@ public class WechatService : WechatServiceBase
     public override bool Login()
     {
         var (unionId, name) = WeChatApp.Authorize();
-        Device.BeginInvokeOnMainThread(() => MessagingCenter.Send<object, WechatUserInfo>(this, MessagingConstans.Message_Wechat_Auth_Success,
-            new WechatUserInfo { openid = unionId, unionid = unionId, nickname = name }));
+        Device.BeginInvokeOnMainThread(() =>
+        {
+            MessagingCenter.Send<object, WechatUserInfo>(this, MessagingConstans.Message_Wechat_Auth_Success,
+                new WechatUserInfo { openid = unionId, unionid = unionId, nickname = name });
+            // Back from the WeChat app the activity resumes and finishes the pending sign-in.
+            if (LoginExtentions.Instance != null && LoginExtentions.Instance.WechatLoginRunning)
+                LoginExtentions.Instance.WechatLogin();
+        });
         return true;
     }
 
