@@ -130,7 +130,7 @@ public sealed class PhoneApp : IDisposable
                     }
                 var left = until - DateTime.Now;
                 if (left <= TimeSpan.Zero)
-                    throw new Xunit.Sdk.XunitException($"no line with \"{text}\" in:\n" + string.Join("\n", output.Skip(cursor)));
+                    throw new Xunit.Sdk.XunitException($"no line with \"{text}\" after line {cursor} of:\n" + string.Join("\n", output));
                 Monitor.Wait(output, left);
             }
         }

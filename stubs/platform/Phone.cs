@@ -15,6 +15,7 @@ namespace Dallato.Phone;
 public static class Phone
 {
     static readonly BlockingCollection<Action> queue = new();
+    static readonly ManualResetEventSlim idle = new();
     static readonly HttpClient http = new();
     static Thread uiThread;
     static TaskCompletionSource<string> pendingAnswer;
@@ -45,7 +46,7 @@ public static class Phone
             var buttons = args.Buttons.Concat(new[] { args.Destruction, args.Cancel }).Where(b => b != null).ToList();
             Print($"sheet: {args.Title} | {string.Join(" / ", buttons)}");
             var answer = await Ask();
-            args.SetResult(buttons.Contains(answer) ? answer : args.Cancel);
+            args.SetResult(buttons.FirstOrDefault(b => b.Trim() == answer) ?? args.Cancel);
         });
     }
 
@@ -68,7 +69,10 @@ public static class Phone
             while ((line = input.ReadLine()) != null)
             {
                 var text = line.Trim();
+                // Like a person, the next line waits until the screen has settled.
+                idle.Reset();
                 Post(() => Handle(text));
+                idle.Wait();
             }
             queue.CompleteAdding();
         }) { IsBackground = true }.Start();
@@ -83,6 +87,8 @@ public static class Phone
                 Print("error: " + ex.Message);
             }
             Reconcile();
+            if (queue.Count == 0)
+                idle.Set();
         }
     }
 
