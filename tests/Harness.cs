@@ -58,6 +58,20 @@ public sealed class Server : IDisposable
         return token;
     }
 
+    public async Task<string> Token(long phone, string password = "secret") =>
+        (string)(await Post("user/login", new { PhoneNum = phone, PasswordMd5 = Backend.Md5(password) }))["data"]["Token"];
+
+    /// <summary>A project the user creates, with the user as admin in group 1; returns its id.</summary>
+    public async Task<long> Project(string token, string name) =>
+        (long)(await Post("project/create", new { project = new { name, icon_id = Backend.SampleIconId }, projectMember = new { name = "管理员", job_ids = "1", job_custom_titles = "导演" } }, token))["data"];
+
+    /// <summary>The user applies to the project and its admin lets them in; returns the member id.</summary>
+    public async Task<long> Join(string adminToken, string token, long projectId, string name)
+    {
+        var request = (long)(await Post("project/create/joinrequest", new { projectId, userName = name }, token))["data"];
+        return (long)(await Post("project/join/allow", new { join_request_id = request, personName = name, job_ids = "5", job_titles = "摄影" }, adminToken))["data"];
+    }
+
     public List<T> State<T>(string table) => Backend.State(table).Cast<T>().ToList();
 
     public void Dispose() => app.StopAsync().Wait();
