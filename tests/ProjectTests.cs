@@ -130,4 +130,66 @@ public class ProjectTests
         Assert.Equal(("9", "化妆师"), (member.job_ids.Trim(','), member.job_custom_titles.Trim(',')));
         Assert.True(message.is_agree);
     }
+
+    [Fact]
+    public async Task SettingsSaveTheDescriptionWithinThreeHundredCharacters()
+    {
+        var (_, project) = await Owner(13400000012, "剧组庚");
+        using var app = AccountTests.LoggedIn(13400000012);
+        app.Pause().Send("tap 剧组庚").Expect("projectSwitch.html");
+        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        app.Pause().Send("desc_change").Pause().Send("type " + new string('长', 301)).Send("show").Expect("top: ProjectDescPage");
+        app.Send("tap 设置").Expect("toast: 简介内容不能超过300字");
+        app.Send("type 古装戏").Send("tap 设置").Pause().Send("tap 完成").Expect("projectSwitch.html");
+        Assert.Equal("古装戏", Server.State<project_info>("projects").Single(p => p.id == project).descscription);
+    }
+
+    [Fact]
+    public async Task InvitingAMemberByPhone()
+    {
+        var (_, project) = await Owner(13400000013, "剧组辛");
+        using var app = AccountTests.LoggedIn(13400000013);
+        app.Pause().Send("tap 剧组辛").Expect("projectSwitch.html");
+        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        app.Pause().Send("add_member").Expect("addMember.html");
+        app.Pause().Send("tap 完成").Expect("alert: 提示 | 请输入姓名");
+        app.Send("确认").Send("changename_member 场务").Send("changephone_member 13400000099")
+            .Send("jobsCategory_member [{\"JobId\":10,\"JobName\":\"场务组\",\"JobTitle\":\"场务\"}]").Send("tap 完成").Expect("邀请成功");
+        var member = Server.State<project_member>("members").Single(m => m.project_id == project && m.phone_num == 13400000099);
+        Assert.Equal(("场务", 0L), (member.name, member.user_id));
+    }
+
+    [Fact]
+    public async Task AnAdminEditsAMemberFromTheMemberList()
+    {
+        var (token, project) = await Owner(13400000014, "剧组壬");
+        var memberId = await Server.Join(token, await Server.Account(13400000015, "道具"), project, "道具");
+        using var app = AccountTests.LoggedIn(13400000014);
+        app.Pause().Send("tap 剧组壬").Expect("projectSwitch.html");
+        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        app.Pause().Send("manage_member").Expect("ProjectMember.html");
+        app.Expect("js: loaddata(");
+        app.Pause().Send($"memberAdmini {{\"projectId\":{project},\"phoneNumber\":13400000015}}").Expect("sheet:  | 管理编辑 / 发通知 / 取消");
+        app.Send("管理编辑").Expect("MemberEdit.html");
+        app.Expect("js: loaddata(");
+        app.Send("name_change 道具师").Send("isAdmin_change true").Send("hidephone_change true").Pause().Send("tap 完成");
+        app.Expect("ProjectMember.html");
+        var member = Server.State<project_member>("members").Single(m => m.id == memberId);
+        Assert.Equal(("道具师", ProjectMemberRole.管理员, true), (member.name, member.role, member.hide_phone_num));
+    }
+
+    [Fact]
+    public async Task TheMembersTabCallsAndShowsAPerson()
+    {
+        var (token, project) = await Owner(13400000016, "剧组癸");
+        await Server.Join(token, await Server.Account(13400000017, "录音"), project, "录音");
+        var userId = Server.State<User>("users").Single(u => u.Phone == 13400000017).Id;
+        using var app = AccountTests.LoggedIn(13400000016);
+        app.Expect("\"name\":\"录音\"");
+        app.Send($"call_user {{\"userId\":{userId},\"projectId\":{project},\"phoneNum\":13400000017}}").Expect("dial: 13400000017");
+        app.Pause().Send($"person_info {userId}").Expect("PersonalInfo.html");
+        app.Expect("js: loaddata({\"user\":{\"user_id\":" + userId);
+        app.Send($"call_user {userId}").Expect("dial: 13400000017");
+        app.Pause().Send("tap 编辑").Expect("MemberEdit.html");
+    }
 }

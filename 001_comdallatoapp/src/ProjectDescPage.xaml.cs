@@ -21,7 +21,6 @@ namespace com.dallato.app
 			InitializeComponent ();
 			NavigationPage.SetHasNavigationBar (this, false);
 			args = new ProjectDescEditEventArgs{ Desc = desc };
-			InitializeComponent ();
 			txtDesc = new Editor{ BackgroundColor = Color.White,
 				HeightRequest = 200
 			};
