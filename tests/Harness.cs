@@ -150,6 +150,10 @@ public sealed class PhoneApp : IDisposable
         }
     }
 
+    /// <summary>The id of the message with this title in a line the feed was given.</summary>
+    public static long MessageId(string line, string title) =>
+        long.Parse(System.Text.RegularExpressions.Regex.Match(line, "\\{\"id\":(\\d+),\"sync_log_id\":[^{]*?\"title\":\"" + title + "\"").Groups[1].Value);
+
     /// <summary>True if a line with text comes within the time.</summary>
     public bool Sees(string text, int seconds = 3)
     {

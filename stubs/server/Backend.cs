@@ -111,7 +111,9 @@ public static class Backend
     {
         using var reader = new StreamReader(request.Body, Encoding.UTF8);
         var text = await reader.ReadToEndAsync();
-        return string.IsNullOrWhiteSpace(text) ? default : JsonConvert.DeserializeObject<T>(text);
+        // Read leniently: a value the client leaves null or empty keeps the member's default.
+        return string.IsNullOrWhiteSpace(text) ? default : JsonConvert.DeserializeObject<T>(text,
+            new JsonSerializerSettings { Error = (sender, e) => e.ErrorContext.Handled = true });
     }
 
     /// <summary>The user whose token the request carries, or null.</summary>
@@ -612,7 +614,7 @@ public static class Backend
                 {
                     id = NextId(), project_id = project.id, owner_id = caller.Id, notice_content = content,
                     title = content.Length > 20 ? content.Substring(0, 20) : content,
-                    is_send_by_sms = Has("Sms"), is_send_by_wechat = Has("Wechat"), is_send_by_app = Has("App"), is_send_by_email = Has("Email"),
+                    is_send_by_sms = Has("Sms"), is_send_by_wechat = Has("Wechat"), is_send_by_app = Has("App") || Has("入戏"), is_send_by_email = Has("Email"),
                     is_send_by_phone = Has("Phone"), is_send_now = model.isSendNow,
                     send_time = model.isSendNow ? DateTime.Now : model.sendTime,
                     attachment = string.Join(",", model.attachments ?? new List<long>()),

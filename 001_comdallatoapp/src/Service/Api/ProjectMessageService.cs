@@ -107,7 +107,13 @@ namespace com.dallato.app.Service.Api
         {
             var mine = GetMySendNoticeMessage(noticeId);
             if (mine == null)
-                return new DallatoResultObject { statusCode = StatusCode.Notice_获取通知失败, statusMessage = "通知不存在" };
+            {
+                // Sent from another device: the notice comes from the server.
+                var notice = await NoticeService.Instance.GetNotice(noticeId, true);
+                if (notice.statusCode != StatusCode.CODE_成功)
+                    return notice;
+                mine = NoticeMessage(MessageType.我创建的通知, 0, notice.data);
+            }
             var users = await NoticeService.Instance.GetNoticeUsers_Server(noticeId);
             var user = users.data == null ? null : users.data.FirstOrDefault(u => u.id == subId);
             var message = NewMessage(MessageType.项目通知确认, syncLogId, mine.project_id, noticeId, logCreateTime);
