@@ -166,7 +166,7 @@ namespace com.dallato.app.Pages.My
 						ConfigService.Instance.RestApiServer,ConfigService.Instance.HtmlServerRoot,ConfigService.Instance.HtmlCache,
 						UserService.Instance.CurrentUserId+" - "+UserService.Instance.CurrentUserPhone,
 						serializer.Serialize(UserService.Instance.AccessToken),
-						serializer.Serialize(UserService.Instance.GetUserIntro(UserService.Instance.CurrentUserId)),
+						serializer.Serialize(await UserService.Instance.GetUserIntro(UserService.Instance.CurrentUserId)),
 						ProjectService.Instance.CurrentProjectId,
 						serializer.Serialize(ProjectService.Instance.GetCurrentProjectInfo()),
 						serializer.Serialize(ProjectService.Instance.GetCurrentProjectGroups()),
