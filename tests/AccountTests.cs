@@ -22,6 +22,13 @@ public class AccountTests
         return app;
     }
 
+    static void Register(PhoneApp app, long phone)
+    {
+        app.Send($"sendCheckCode {phone}");
+        app.Send($"register {{\"phone_num\":{phone},\"checkCode\":\"{Server.CheckCode(phone)}\",\"password\":\"secret\"}}");
+        app.Expect("regFinally.html");
+    }
+
     [Fact]
     public void StartsOnTheLoginPage()
     {
@@ -63,10 +70,7 @@ public class AccountTests
         using var app = new PhoneApp(wechat: "wx-13100000003:小微");
         app.Expect("login.html");
         app.Send("wx_login").Expect("alert: 提示 | 您的微信没有绑定手机号，请用手机号登录");
-        app.Send("确定").Send("sendCheckCode 13100000003");
-        Thread.Sleep(500);
-        app.Send($"register {{\"phone_num\":13100000003,\"checkCode\":\"{Server.CheckCode(13100000003)}\",\"password\":\"secret\"}}");
-        app.Expect("regFinally.html");
+        Register(app.Send("确定"), 13100000003);
         app.Expect("js: WeChatData({\"openid\":\"wx-13100000003\",\"unionid\":\"wx-13100000003\",\"nickname\":\"小微\"");
         Assert.Equal("wx-13100000003", UserOf(13100000003).UnionId);
     }
@@ -76,12 +80,9 @@ public class AccountTests
     {
         using var app = new PhoneApp();
         app.Expect("login.html");
-        app.Send("sendCheckCode 13100000004");
-        Thread.Sleep(500);
         app.Send("register {\"phone_num\":13100000004,\"checkCode\":\"000000x\",\"password\":\"secret\"}");
         app.Expect("toast: 错误 验证码不正确");
-        app.Send($"register {{\"phone_num\":13100000004,\"checkCode\":\"{Server.CheckCode(13100000004)}\",\"password\":\"secret\"}}");
-        app.Expect("regFinally.html");
+        Register(app, 13100000004);
         Assert.Equal(Backend.Md5("secret"), UserOf(13100000004).PasswordMd5);
     }
 
@@ -91,10 +92,7 @@ public class AccountTests
         var photo = Photo.Make();
         using var app = new PhoneApp();
         app.Expect("login.html");
-        app.Send("sendCheckCode 13100000005");
-        Thread.Sleep(500);
-        app.Send($"register {{\"phone_num\":13100000005,\"checkCode\":\"{Server.CheckCode(13100000005)}\",\"password\":\"secret\"}}");
-        app.Expect("regFinally.html");
+        Register(app, 13100000005);
         app.Send("updateUserInfo {\"name\":\"丙\",\"sex\":\"1\"}").Expect("alert: 提示 | 请上传头像");
         app.Send("确认").Send("pickfile").Expect("sheet:  | 拍照 / 选取现有的 / 取消");
         app.Send("选取现有的").Expect("photo library: image file path?");
@@ -116,8 +114,7 @@ public class AccountTests
         using var app = new PhoneApp();
         app.Expect("login.html");
         app.Send("sendCheckCode 13100000006");
-        Thread.Sleep(500);
-        app.Send($"updatePassword {{\"phone_num\":13100000006,\"password\":\"secret\",\"checkCode\":\"{Server.CheckCode(13100000006)}\"}}");
+        app.Send($"updatePassword {{\"phone_num\":13100000006,\"password\":\"secret\",\"checkCode\":\"{Server.CheckCode(13100000006, 2)}\"}}");
         app.Expect("alert: 提示 | 修改成功");
         app.Send("确认").Expect("login.html");
         app.Send("login {\"phonenum\":13100000006,\"password\":\"secret\"}").Expect("ProjectMember.html");

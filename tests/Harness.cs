@@ -32,8 +32,17 @@ public sealed class Server : IDisposable
         Root = app.Urls.First() + "/";
     }
 
-    public string CheckCode(long phone) =>
-        printed.All().Last(l => l.StartsWith($"checkcode {phone} ")).Split(' ')[2];
+    /// <summary>The nth check code printed for the phone, waiting a while for it.</summary>
+    public string CheckCode(long phone, int nth = 1)
+    {
+        for (var i = 0; ; i++)
+        {
+            var line = printed.All().Where(l => l.StartsWith($"checkcode {phone} ")).Skip(nth - 1).FirstOrDefault();
+            if (line != null || i == 50)
+                return line?.Split(' ')[2];
+            Thread.Sleep(100);
+        }
+    }
 
     public async Task<JObject> Get(string path, string token = null) => await Send(HttpMethod.Get, path, null, token);
 

@@ -235,12 +235,12 @@ public static class Backend
             lock (Lock)
             {
                 if (!CheckCodes.TryGetValue(phone, out var code) || code != checkCode)
-                    return Err(StatusCode.Account_验证码不正确, "验证码不正确");
+                    return Err(StatusCode.Account_验证码不正确, "验证码不正确", false);
                 var user = Users.FirstOrDefault(u => u.Phone == phone);
                 if (user == null)
-                    return Err(StatusCode.Account_用户名不存在, "用户名不存在");
+                    return Err(StatusCode.Account_用户名不存在, "用户名不存在", false);
                 if (string.IsNullOrEmpty(password))
-                    return Err(StatusCode.Account_密码重置失败, "密码重置失败");
+                    return Err(StatusCode.Account_密码重置失败, "密码重置失败", false);
                 CheckCodes.Remove(phone);
                 user.PasswordMd5 = Md5(password);
                 return Ok(true);
@@ -274,7 +274,7 @@ public static class Backend
                 var caller = Caller(request);
                 var intro = caller == null ? null : Intros.FirstOrDefault(i => i.user_id == caller.Id);
                 if (intro == null)
-                    return Err(StatusCode.UserService_更新用户信息失败, "更新用户信息失败");
+                    return Err(StatusCode.UserService_更新用户信息失败, "更新用户信息失败", false);
                 model.Remove("user_edu");
                 model.Remove("user_jobs");
                 model["user_id"] = caller.Id;
@@ -296,7 +296,7 @@ public static class Backend
             {
                 var caller = Caller(request);
                 if (caller == null)
-                    return Err(StatusCode.Sync_绑定信鸽推送Token失败, "绑定推送失败");
+                    return Err(StatusCode.Sync_绑定信鸽推送Token失败, "绑定推送失败", false);
                 caller.XgToken = model.Token;
                 return Ok(true);
             }
@@ -325,7 +325,7 @@ public static class Backend
             {
                 var caller = Caller(request);
                 if (caller == null || item == null)
-                    return Err(createError, "新增失败");
+                    return Err(createError, "新增失败", 0);
                 setId(item, NextId());
                 setOwner(item, caller.Id);
                 setStatus(item, 1);
@@ -342,7 +342,7 @@ public static class Backend
                 var caller = Caller(request);
                 var index = table.FindIndex(t => id(t) == id(item) && owner(t) == caller?.Id);
                 if (index < 0)
-                    return Err(updateError, "修改失败");
+                    return Err(updateError, "修改失败", false);
                 setOwner(item, caller.Id);
                 setStatus(item, 1);
                 table[index] = item;
@@ -390,9 +390,9 @@ public static class Backend
                 var caller = Caller(request);
                 var project = Projects.FirstOrDefault(p => p.id == model.id);
                 if (project == null)
-                    return Err(StatusCode.Project_项目不存在, "项目不存在");
+                    return Err(StatusCode.Project_项目不存在, "项目不存在", false);
                 if (!IsAdmin(project, caller))
-                    return Err(StatusCode.Project_更新项目信息失败, "只有管理员可以修改项目");
+                    return Err(StatusCode.Project_更新项目信息失败, "只有管理员可以修改项目", false);
                 project.name = model.name;
                 project.descscription = model.descscription;
                 project.icon_id = model.icon_id;
@@ -442,7 +442,7 @@ public static class Backend
                 var member = Members.FirstOrDefault(m => m.id == model.id);
                 var project = member == null ? null : Projects.FirstOrDefault(p => p.id == member.project_id);
                 if (project == null || !IsAdmin(project, caller))
-                    return Err(StatusCode.Project_更新项目成员信息失败, "更新项目成员信息失败");
+                    return Err(StatusCode.Project_更新项目成员信息失败, "更新项目成员信息失败", false);
                 member.name = model.name;
                 member.job_ids = model.job_ids;
                 member.job_custom_titles = model.job_custom_titles;
@@ -462,7 +462,7 @@ public static class Backend
             {
                 var caller = Caller(request);
                 if (caller == null || model?.project == null || string.IsNullOrEmpty(model.project.name))
-                    return Err(StatusCode.Project_项目创建失败, "项目创建失败");
+                    return Err(StatusCode.Project_项目创建失败, "项目创建失败", 0);
                 var project = model.project;
                 project.id = NextId();
                 project.guid = Guid.NewGuid();
@@ -492,11 +492,11 @@ public static class Backend
                 var caller = Caller(request);
                 var project = Projects.FirstOrDefault(p => p.id == model.projectId && p.status == ProjectStatus.激活);
                 if (project == null || caller == null)
-                    return Err(StatusCode.Project_项目不存在, "项目不存在");
+                    return Err(StatusCode.Project_项目不存在, "项目不存在", 0);
                 if (project.owner_id == caller.Id || Membership(project.id, caller.Id) != null)
-                    return Err(StatusCode.Project_项目成员已存在, "您已是项目成员");
+                    return Err(StatusCode.Project_项目成员已存在, "您已是项目成员", 0);
                 if (JoinRequests.Any(j => j.project_id == project.id && j.userid == caller.Id && j.status == 0))
-                    return Err(StatusCode.Project_申请过的项目, "您已申请过该项目");
+                    return Err(StatusCode.Project_申请过的项目, "您已申请过该项目", 0);
                 var jr = new project_join_request
                 {
                     id = NextId(), project_id = project.id, person_name = model.userName, userid = caller.Id,
@@ -523,9 +523,9 @@ public static class Backend
                 var jr = JoinRequests.FirstOrDefault(j => j.id == model.join_request_id);
                 var project = jr == null ? null : Projects.FirstOrDefault(p => p.id == jr.project_id);
                 if (project == null || !IsAdmin(project, caller) || jr.status != 0)
-                    return Err(StatusCode.Project_同意项目申请操作失败, "同意项目申请操作失败");
+                    return Err(StatusCode.Project_同意项目申请操作失败, "同意项目申请操作失败", 0);
                 if (Membership(project.id, jr.userid) != null)
-                    return Err(StatusCode.Project_项目成员已存在, "项目成员已存在");
+                    return Err(StatusCode.Project_项目成员已存在, "项目成员已存在", 0);
                 jr.status = 1;
                 jr.is_agree = true;
                 jr.agree_time = DateTime.Now;
@@ -553,9 +553,9 @@ public static class Backend
                 var caller = Caller(request);
                 var project = Projects.FirstOrDefault(p => p.id == model.projectId);
                 if (project == null || !IsAdmin(project, caller) || model.phoneNumber <= 0)
-                    return Err(StatusCode.Project_项目成员邀请失败, "项目成员邀请失败");
+                    return Err(StatusCode.Project_项目成员邀请失败, "项目成员邀请失败", 0);
                 if (Members.Any(m => m.project_id == project.id && m.phone_num == model.phoneNumber && m.status == ProjectMemberStatus.激活))
-                    return Err(StatusCode.Project_这个手机号码已存在_不能重复添加, "这个手机号码已存在，不能重复添加");
+                    return Err(StatusCode.Project_这个手机号码已存在_不能重复添加, "这个手机号码已存在，不能重复添加", 0);
                 var invitee = Users.FirstOrDefault(u => u.Phone == model.phoneNumber);
                 var member = new project_member
                 {
@@ -606,7 +606,7 @@ public static class Backend
                 var caller = Caller(request);
                 var project = model == null ? null : Projects.FirstOrDefault(p => p.id == model.projectId);
                 if (caller == null || project == null || model.users == null || model.users.Count == 0)
-                    return Err(StatusCode.Notice_发送通知失败, "发送通知失败");
+                    return Err(StatusCode.Notice_发送通知失败, "发送通知失败", 0);
                 var types = model.noticeTypes ?? new List<string>();
                 bool Has(string type) => types.Any(t => string.Equals(t, type, StringComparison.OrdinalIgnoreCase));
                 var content = model.content ?? "";
@@ -658,7 +658,7 @@ public static class Backend
                 var notice = nu == null ? null : Notices.FirstOrDefault(n => n.id == nu.notice_id);
                 var project = notice == null ? null : Projects.FirstOrDefault(p => p.id == notice.project_id);
                 if (notice == null || caller == null || !(nu.user_id == caller.Id || IsAdmin(project, caller)))
-                    return Err(StatusCode.Notice_确认收到通知失败, "确认收到通知失败");
+                    return Err(StatusCode.Notice_确认收到通知失败, "确认收到通知失败", false);
                 if (!nu.confirmed)
                 {
                     nu.confirmed = true;
@@ -682,7 +682,7 @@ public static class Backend
             lock (Lock)
             {
                 if (model?.phone_nums == null || model.phone_nums.Count == 0)
-                    return Err(StatusCode.TeleConf_电话会议列表清单为空, "电话会议列表清单为空");
+                    return Err(StatusCode.TeleConf_电话会议列表清单为空, "电话会议列表清单为空", 0);
                 ConfCalls.Add(model);
                 return Ok(model.phone_nums.Count);
             }
@@ -708,7 +708,7 @@ public static class Backend
                 var caller = Caller(request);
                 var notice = model == null ? null : Notices.FirstOrDefault(n => n.id == model.outer_id);
                 if (caller == null || notice == null || string.IsNullOrEmpty(model.content))
-                    return Err(StatusCode.Comment_评论失败, "评论失败");
+                    return Err(StatusCode.Comment_评论失败, "评论失败", 0);
                 model.id = NextId();
                 model.send_time = DateTime.Now;
                 model.status = CommentStatus.正常;
@@ -768,7 +768,7 @@ public static class Backend
             lock (Lock)
             {
                 if (!Medias.TryGetValue(id, out var media))
-                    return Err(StatusCode.MediaService_时间重置失败, "时间重置失败");
+                    return Err(StatusCode.MediaService_时间重置失败, "时间重置失败", false);
                 media.Info.ExpiredTime = DateTime.MaxValue;
                 return Ok(true);
             }
