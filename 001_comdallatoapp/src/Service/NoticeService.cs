@@ -125,7 +125,7 @@ namespace com.dallato.app.Service
 
         /// <summary>
         /// extra_data must hold the notice-user id as a number; a parse error or a failed request
-        /// comes back as a noticeConfirmError result with the exception message, never as an
+        /// comes back as a Notice_确认收到通知失败 result with the exception message, never as an
         /// exception.
         /// </summary>
         public async Task<DallatoResultBoolean> NoticeConfirm(ProjectMessage message)

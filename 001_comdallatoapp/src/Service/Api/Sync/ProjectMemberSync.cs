@@ -64,7 +64,7 @@ namespace com.dallato.app.Service.Api.Sync
                                 return member != null ? (DallatoResultObject)await ProjectMessageService.Instance.Member_InviteIn(syncLogId, member, logCreateTime) : ret;
                    }
             } 
-            // Any sub category not handled above ends with UN_KNOW_SYNC_ACTION so the caller can
+            // Any sub category not handled above ends with Sync_未找到匹配的同步处理器 so the caller can
             // tell it apart from a failed apply.
             return new DallatoResultObject { statusCode= StatusCode.Sync_未找到匹配的同步处理器, statusMessage="未找到匹配的同步处理器" };
 

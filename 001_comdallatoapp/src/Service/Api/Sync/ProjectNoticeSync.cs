@@ -42,7 +42,7 @@ namespace com.dallato.app.Service.Api.Sync
                          {
                               ProjectMessageService.Instance.Notice_Confirmed_MyConfirm(mainId);
                               // The break leads to the fallback below, so a NoticeConfirmMy record
-                              // always returns UN_KNOW_SYNC_ACTION even after it has been applied.
+                              // always returns Sync_未找到匹配的同步处理器 even after it has been applied.
                               break;
                          }
 
