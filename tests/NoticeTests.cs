@@ -35,13 +35,28 @@ public class NoticeTests
         return app;
     }
 
+    /// <summary>Logged in, on the compose page the menu's 发通知 opens.</summary>
+    static PhoneApp Compose(long phone)
+    {
+        var app = AccountTests.LoggedIn(phone);
+        app.Pause().Send("tap 主菜单按钮").Pause().Send("tap 发通知").Expect("SendNotice.html");
+        return app;
+    }
+
+    /// <summary>On the compose page: picks the member as the one recipient and sends the content.</summary>
+    static void SendTo(PhoneApp app, long memberId, long phone, string content)
+    {
+        app.Pause().Send("select_user").Expect("ProjectMember.html");
+        app.Pause().Send($"count_change [{{\"userId\":{memberId},\"phoneNumber\":{phone},\"userName\":\"演员\"}}]").Send("tap 确认(1)");
+        app.Pause().Send($"content_change {content}").Send("tap 发送").Expect("alert: 提示 | 发送成功");
+    }
+
     [Fact]
     public async Task SendingANoticeChecksRecipientsAndContent()
     {
         var crew = await Crew(13500000001, 13500000002);
         var photo = Photo.Make();
-        using var app = AccountTests.LoggedIn(13500000001);
-        app.Pause().Send("tap 主菜单按钮").Pause().Send("tap 发通知").Expect("SendNotice.html");
+        using var app = Compose(13500000001);
         app.Pause().Send("tap 发送").Expect("alert: 提示 | 请选择接收人");
         app.Send("确定").Send("select_user").Expect("ProjectMember.html");
         app.Expect("js: selectuser_callback(");
@@ -64,8 +79,7 @@ public class NoticeTests
     {
         await Crew(13500000003, 13500000004);
         var photo = Photo.Make();
-        using var app = AccountTests.LoggedIn(13500000003);
-        app.Pause().Send("tap 主菜单按钮").Pause().Send("tap 发通知").Expect("SendNotice.html");
+        using var app = Compose(13500000003);
         for (var i = 0; i < 9; i++)
             app.Send("enclosure_notice").Send("选取现有的").Send(photo.Path).Expect("js: enclosure_callback");
         app.Send("enclosure_notice").Expect("alert: 提示 | 图片最多能上传9张");
@@ -96,13 +110,10 @@ public class NoticeTests
     {
         var crew = await Crew(13500000007, 13500000008);
         string senderData;
-        using (var sender = AccountTests.LoggedIn(13500000007))
+        using (var sender = Compose(13500000007))
         {
             senderData = sender.DataDir;
-            sender.Pause().Send("tap 主菜单按钮").Pause().Send("tap 发通知").Expect("SendNotice.html");
-            sender.Pause().Send("select_user").Expect("ProjectMember.html");
-            sender.Pause().Send($"count_change [{{\"userId\":{crew.MemberId},\"phoneNumber\":13500000008,\"userName\":\"演员\"}}]").Send("tap 确认(1)");
-            sender.Pause().Send("content_change 明天转场").Send("tap 发送").Expect("alert: 提示 | 发送成功");
+            SendTo(sender, crew.MemberId, 13500000008, "明天转场");
         }
         using (var member = OnFeed(13500000008))
         {
@@ -125,11 +136,8 @@ public class NoticeTests
     public async Task RevokingMyNoticeDeletesItsMessage()
     {
         var crew = await Crew(13500000009, 13500000010);
-        using var app = AccountTests.LoggedIn(13500000009);
-        app.Pause().Send("tap 主菜单按钮").Pause().Send("tap 发通知").Expect("SendNotice.html");
-        app.Pause().Send("select_user").Expect("ProjectMember.html");
-        app.Pause().Send($"count_change [{{\"userId\":{crew.MemberId},\"phoneNumber\":13500000010,\"userName\":\"演员\"}}]").Send("tap 确认(1)");
-        app.Pause().Send("content_change 取消拍摄").Send("tap 发送").Expect("alert: 提示 | 发送成功");
+        using var app = Compose(13500000009);
+        SendTo(app, crew.MemberId, 13500000010, "取消拍摄");
         app.Send("确定").Pause().Send("tap 动态").Expect("MessageList.html");
         var id = PhoneApp.MessageId(app.Expect("\"title\":\"取消拍摄\""), "取消拍摄");
         app.Send($"delete_notice {id}").Expect("alert: 提示 | 你确定撤销这条通知吗？");

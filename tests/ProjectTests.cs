@@ -131,13 +131,20 @@ public class ProjectTests
         Assert.True(message.is_agree);
     }
 
+    /// <summary>Logged in, on the project's settings page, reached from the project switch.</summary>
+    static PhoneApp OnSettings(long phone, string name, long project)
+    {
+        var app = AccountTests.LoggedIn(phone);
+        app.Pause().Send($"tap {name}").Expect("projectSwitch.html");
+        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        return app;
+    }
+
     [Fact]
     public async Task SettingsSaveTheDescriptionWithinThreeHundredCharacters()
     {
         var (_, project) = await Owner(13400000012, "剧组庚");
-        using var app = AccountTests.LoggedIn(13400000012);
-        app.Pause().Send("tap 剧组庚").Expect("projectSwitch.html");
-        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        using var app = OnSettings(13400000012, "剧组庚", project);
         app.Pause().Send("desc_change").Pause().Send("type " + new string('长', 301)).Send("show").Expect("top: ProjectDescPage");
         app.Send("tap 设置").Expect("toast: 简介内容不能超过300字");
         app.Send("type 古装戏").Send("tap 设置").Pause().Send("tap 完成").Expect("projectSwitch.html");
@@ -148,9 +155,7 @@ public class ProjectTests
     public async Task InvitingAMemberByPhone()
     {
         var (_, project) = await Owner(13400000013, "剧组辛");
-        using var app = AccountTests.LoggedIn(13400000013);
-        app.Pause().Send("tap 剧组辛").Expect("projectSwitch.html");
-        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        using var app = OnSettings(13400000013, "剧组辛", project);
         app.Pause().Send("add_member").Expect("addMember.html");
         app.Pause().Send("tap 完成").Expect("alert: 提示 | 请输入姓名");
         app.Send("确认").Send("changename_member 场务").Send("changephone_member 13400000099")
@@ -164,9 +169,7 @@ public class ProjectTests
     {
         var (token, project) = await Owner(13400000014, "剧组壬");
         var memberId = await Server.Join(token, await Server.Account(13400000015, "道具"), project, "道具");
-        using var app = AccountTests.LoggedIn(13400000014);
-        app.Pause().Send("tap 剧组壬").Expect("projectSwitch.html");
-        app.Pause().Send($"manage_project {project}").Expect("projectManage.html");
+        using var app = OnSettings(13400000014, "剧组壬", project);
         app.Pause().Send("manage_member").Expect("ProjectMember.html");
         app.Expect("js: loaddata(");
         app.Pause().Send($"memberAdmini {{\"projectId\":{project},\"phoneNumber\":13400000015}}").Expect("sheet:  | 管理编辑 / 发通知 / 取消");
