@@ -173,7 +173,7 @@ public sealed class PhoneApp : IDisposable
     /// <summary>The app lets one page move a second: wait it out before the next.</summary>
     public PhoneApp Pause()
     {
-        Thread.Sleep(1100);
+        Thread.Sleep(1400);
         return this;
     }
 

@@ -16,6 +16,7 @@ public static class Phone
 {
     static readonly BlockingCollection<Action> queue = new();
     static readonly ManualResetEventSlim idle = new();
+    static bool lineHandled;
     static readonly HttpClient http = new();
     static Thread uiThread;
     static TaskCompletionSource<string> pendingAnswer;
@@ -69,9 +70,14 @@ public static class Phone
             while ((line = input.ReadLine()) != null)
             {
                 var text = line.Trim();
-                // Like a person, the next line waits until the screen has settled.
+                // Like a person, the next line waits until the screen has settled: this line is
+                // handled, nothing more is queued and no animation runs.
                 idle.Reset();
-                Post(() => Handle(text));
+                Post(() =>
+                {
+                    lineHandled = true;
+                    Handle(text);
+                });
                 idle.Wait();
             }
             queue.CompleteAdding();
@@ -87,8 +93,11 @@ public static class Phone
                 Print("error: " + ex.Message);
             }
             Reconcile();
-            if (queue.Count == 0)
+            if (lineHandled && queue.Count == 0 && !PhoneTicker.Running)
+            {
+                lineHandled = false;
                 idle.Set();
+            }
         }
     }
 
@@ -322,9 +331,20 @@ public static class Phone
 
     class PhoneTicker : Ticker
     {
+        public static bool Running;
         Timer timer;
-        protected override void EnableTimer() => timer = new Timer(_ => Post(() => SendSignals()), null, 0, 16);
-        protected override void DisableTimer() => timer?.Dispose();
+
+        protected override void EnableTimer()
+        {
+            Running = true;
+            timer = new Timer(_ => Post(() => SendSignals()), null, 0, 16);
+        }
+
+        protected override void DisableTimer()
+        {
+            Running = false;
+            timer?.Dispose();
+        }
     }
 
     class SystemResources : ISystemResourcesProvider
