@@ -170,7 +170,7 @@ public sealed class PhoneApp : IDisposable
         catch (Xunit.Sdk.XunitException) { return false; }
     }
 
-    /// <summary>The app lets one page move a second: wait it out before the next.</summary>
+    /// <summary>The app lets one page move a second: wait it out, with room for a loaded machine.</summary>
     public PhoneApp Pause()
     {
         Thread.Sleep(1400);
