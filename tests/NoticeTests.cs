@@ -119,6 +119,8 @@ public class NoticeTests
         {
             var id = PhoneApp.MessageId(member.Send("reload").Expect("\"title\":\"明天转场\""), "明天转场");
             member.Send($"manual_confirm {id}").Expect($"js: update_message({{\"id\":{id},");
+            member.Pause().Send("on_newmessage").Pause().Send($"notice_detail {id}").Expect("NoticeViewRecord.html");
+            member.Pause().Send("tap 确定").Expect("nothing to tap: 确定");
             member.Send("message_comment {\"outer_id\":" + Server.State<notice_info>("notices").Single(n => n.project_id == crew.Project).id + ",\"content\":\"收到\",\"to_userid\":0}");
             member.Expect("js: messagecomment_callback({\"id\":");
         }
@@ -130,6 +132,20 @@ public class NoticeTests
         var comment = Server.State<comment>("comments").Single(c => c.content == "收到");
         again.Send($"reply_comment {{\"commentId\":{comment.id},\"content\":\"好的\"}}").Expect("js: replyComment_callback({\"id\":");
         Assert.Equal(crew.MemberId, Server.State<comment>("comments").Single(c => c.content == "好的").from_userId);
+    }
+
+    [Fact]
+    public async Task ACommentInAnotherProjectThanTheCurrentIsKept()
+    {
+        var crew = await Crew(13500000017, 13500000018);
+        await Server.Project(crew.Admin, "另一剧组");
+        var noticeId = await Notice(crew.Admin, crew.Project, crew.MemberId, 13500000018, "分场");
+        using var app = OnFeed(13500000017);
+        app.Expect("js: loaddata([]");
+        await Server.Post("comment/create", new { outer_id = noticeId, content = "收到", from_userId = crew.MemberId, to_userid = 0 }, crew.Member);
+        app.Send("reload").Expect("js: loaddata([]");
+        app.Pause().Send("tap 另一剧组").Expect("projectSwitch.html");
+        app.Pause().Send($"change_project {crew.Project}").Expect("\"title\":\"收到\"");
     }
 
     [Fact]

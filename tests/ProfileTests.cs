@@ -54,6 +54,7 @@ public class ProfileTests
         using var app = await OnMyTab(13300000003, "王");
         app.Send("editIntro");
         app.Pause().Send("type 我是摄影师").Send("tap 完成").Expect("js: editIntro_callback(\"我是摄影师\")");
+        Assert.Equal("我是摄影师", IntroOf(13300000003).introduction);
     }
 
     [Fact]

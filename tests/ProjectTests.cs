@@ -73,6 +73,7 @@ public class ProjectTests
         app.Send("确认").Send("queryJoin_request 剧组丙").Expect($"js: queryJoin_callback([{{\"id\":{project}");
         app.Send($"add_project {project}").Expect("alert: 提示 | 您的申请已提交");
         Assert.Single(Server.State<project_join_request>("joinrequests"), j => j.project_id == project && j.person_name == "演员");
+        app.Pause().Send("确认").Pause().Send("apply_project").Expect("js: loaddata([{\"name\":\"剧组丙\"");
     }
 
     [Fact]
@@ -179,6 +180,8 @@ public class ProjectTests
         app.Expect("ProjectMember.html");
         var member = Server.State<project_member>("members").Single(m => m.id == memberId);
         Assert.Equal(("道具师", ProjectMemberRole.管理员, true), (member.name, member.role, member.hide_phone_num));
+        app.Pause().Send($"memberAdmini {{\"projectId\":{project},\"phoneNumber\":13400000015}}").Send("发通知").Expect("SendNotice.html");
+        app.Expect($"js: loaddata({{\"id\":{memberId},");
     }
 
     [Fact]

@@ -548,7 +548,7 @@ namespace com.dallato.app
         void Page_Disappearing(object sender, EventArgs e)
         {
             isAppeared = false;
-			_analytics.OnPageStart (HtmlPageFilename);
+			_analytics.OnPageEnd (HtmlPageFilename);
         }
 
         void LoadPage()

@@ -178,13 +178,12 @@ namespace com.dallato.app.Pages.Message
                 }
             }
             // The list is sent before the background loop, so the page still shows these as new;
-            // they are marked viewed and stored unconfirmed (false) afterwards, off the UI thread.
+            // they are marked viewed afterwards, off the UI thread.
             CallbackFunction("loaddata",unMessage);
             Task.Run(()=> {
                 foreach(var message in unMessage)
                 {
                     ProjectMessageService.Instance.MessageViewed(message);
-                    ProjectMessageService.Instance.MessageConfirmed(message, false);
                 }
                 
             });

@@ -464,11 +464,13 @@ namespace com.dallato.app.Pages.My
 			Device.BeginInvokeOnMainThread (async() => {
 				var desc = (e as UserDescPage.UserDescEditEventArgs).Desc;
 				var userInfo = await UserService.Instance.GetUserIntro(UserService.Instance.CurrentUserId);
-				// Only the local object and the page are updated here. No PutUserInfo call
-				// follows.
 				userInfo.introduction = desc;
 
+				var res = await Service.UserService.Instance.PutUserInfo(userInfo);
+				if(res.statusCode==StatusCode.CODE_成功)
 					CallbackFunction("editIntro_callback",desc);
+				else
+					UserDialogs.Instance.WarnToast("错误",res.statusMessage,3000);
 
 			});
 		}

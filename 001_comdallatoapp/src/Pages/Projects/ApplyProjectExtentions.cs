@@ -152,8 +152,8 @@ namespace com.dallato.app.Pages.Projects
                     List<JoinRequestWidthName> joinRequest = new List<JoinRequestWidthName>();
                     foreach(var item in result.data)
                     {
-                        var pv = ProjectService.Instance.GetProject(item.project_id);
-                        // Requests for projects not in the local store are left out of the list.
+                        // A project I am not in is read from the server and not stored locally.
+                        var pv = ProjectService.Instance.GetProject(item.project_id, true);
                         if(pv!= null)
                         { 
                             joinRequest.Add(new JoinRequestWidthName {name = pv.name,desc = pv.descscription, project_icon_id = pv.icon_id,project_id = pv.id ,is_agreed = item.is_agree });

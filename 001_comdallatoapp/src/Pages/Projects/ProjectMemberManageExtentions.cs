@@ -153,9 +153,7 @@ namespace com.dallato.app.Pages.Projects
     								AppHelper.PushPage(userEditView.Page, false);
     								break;
     							case "发通知":
-    								// The notice page opens with 0 and is not given the chosen
-    								// member.
-    								var inview = new MessageExtentions(0);
+    								var inview = new MessageExtentions(cPM.projectId == ProjectService.Instance.CurrentProjectId ? pm.user_id : 0);
     								AppHelper.PushPage(inview.Page, false);
     								break;
     						}

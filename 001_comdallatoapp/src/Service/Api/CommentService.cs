@@ -69,16 +69,16 @@ namespace com.dallato.app.Service.Api
                             to_username="",
                         };
 
-                        // Names come from the current project's members, so a comment from another
-                        // project resolves against the wrong member list.
-                        var p1 = ProjectService.Instance.GetProjectMemberByUser(ProjectService.Instance.CurrentProjectId,
+                        // Names come from the members of the project of the comment's notice.
+                        var projectId = (await NoticeService.Instance.GetNotice(data.outer_id)).data.project_id;
+                        var p1 = ProjectService.Instance.GetProjectMemberByUser(projectId,
                             data.from_userId);
                         commentInfo.from_username = p1.name;
                         // A to_userid of 0 means the comment has no receiver, so to_username keeps
                         // its empty string.
                         if (commentInfo.to_userid != 0)
                         {
-                            var p2 = ProjectService.Instance.GetProjectMemberByUser(ProjectService.Instance.CurrentProjectId,
+                            var p2 = ProjectService.Instance.GetProjectMemberByUser(projectId,
                             commentInfo.to_userid);
                             commentInfo.to_username = p2.name;
                         }

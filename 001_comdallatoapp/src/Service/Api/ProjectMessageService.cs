@@ -160,15 +160,15 @@ namespace com.dallato.app.Service.Api
             return Task.FromResult(Save(message));
         }
 
-        public Task<DallatoResult<ProjectMessage>> JoinRequest_Allowed(long syncLogId, ProjectJoinRequest request, DateTime logCreateTime)
+        public async Task<DallatoResult<ProjectMessage>> JoinRequest_Allowed(long syncLogId, ProjectJoinRequest request, DateTime logCreateTime)
         {
             var message = NewMessage(MessageType.同意项目加入申请, syncLogId, request.project_id, request.id, logCreateTime);
             message.from_user_id = request.agree_user_id;
-            message.from_user_name = request.person_name;
+            message.from_user_name = await GetUserName(request.agree_user_id);
             message.title = "您的项目加入申请已通过";
             message.body = Serializer.Serialize(request);
             message.op_status = true;
-            return Task.FromResult(Save(message));
+            return Save(message);
         }
 
         /// <summary>
