@@ -114,10 +114,10 @@ public class AccountTests
         using var app = new PhoneApp();
         app.Expect("login.html");
         app.Send("sendCheckCode 13100000006");
-        app.Send($"updatePassword {{\"phone_num\":13100000006,\"password\":\"secret\",\"checkCode\":\"{Server.CheckCode(13100000006, 2)}\"}}");
+        app.Send($"updatePassword {{\"phone_num\":13100000006,\"password\":\"new/pass\",\"checkCode\":\"{Server.CheckCode(13100000006, 2)}\"}}");
         app.Expect("alert: 提示 | 修改成功");
         app.Send("确认").Expect("login.html");
-        app.Send("login {\"phonenum\":13100000006,\"password\":\"secret\"}").Expect("ProjectMember.html");
+        app.Send("login {\"phonenum\":13100000006,\"password\":\"new/pass\"}").Expect("ProjectMember.html");
     }
 
     [Fact]

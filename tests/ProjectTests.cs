@@ -45,7 +45,10 @@ public class ProjectTests
     {
         await Server.Account(13400000004, "制片");
         using var app = AccountTests.LoggedIn(13400000004);
-        app.Pause().Send("tap 主菜单按钮").Send("tap 建立项目").Expect("createProject.html");
+        // The menu opened right after the back press's toast outlives the toast.
+        app.Pause().Send("back").Send("tap 主菜单按钮").Send("show").Expect("建立项目");
+        Thread.Sleep(3500);
+        app.Send("tap 建立项目").Expect("createProject.html");
         app.Pause().Send("tap 确定").Expect("alert: 提示 | 请上传项目图片");
         app.Send("确定").Send("projectPhoto_project").Expect("sheet:  | 示例图片 / 拍照 / 选取现有的 / 取消");
         app.Send("示例图片").Expect("IconExample.html");
@@ -197,5 +200,19 @@ public class ProjectTests
         app.Expect("js: loaddata({\"user\":{\"user_id\":" + userId);
         app.Send($"call_user {userId}").Expect("dial: 13400000017");
         app.Pause().Send("tap 编辑").Expect("MemberEdit.html");
+    }
+
+    [Fact]
+    public async Task APersonOutsideTheCurrentProjectHasNoNumberToCall()
+    {
+        var (token, project) = await Owner(13400000018, "剧组子");
+        await Server.Join(token, await Server.Account(13400000019, "场记"), project, "场记");
+        await Server.Project(token, "剧组丑");
+        var userId = Server.State<User>("users").Single(u => u.Phone == 13400000019).Id;
+        using var app = OnSettings(13400000018, "剧组丑", project);
+        app.Pause().Send("manage_member").Expect("\"name\":\"场记\"");
+        app.Pause().Send($"person_info {userId}").Expect("js: loaddata({\"user\":{\"user_id\":" + userId);
+        app.Send($"call_user {userId}");
+        Assert.False(app.Sees("error:", 2));
     }
 }

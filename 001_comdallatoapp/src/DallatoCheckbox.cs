@@ -36,9 +36,10 @@ namespace com.dallato.app
 			get{ return _checked; }
             set
             {
-                // Only the backing field is set here, so a toggle made by tapping is never pushed
-                // into CheckedProperty.
+                // The value is pushed into CheckedProperty too, so a toggle made by tapping reaches
+                // a two-way binding; setting the same value again changes nothing.
                 _checked = value;
+                SetValue(CheckedProperty, value);
                 if (_checked)
                 {
                     SetToTrue();

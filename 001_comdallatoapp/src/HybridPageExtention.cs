@@ -480,7 +480,7 @@ namespace com.dallato.app
 
         public bool RemoveFunction(string name, Func<string, object[]> func)
         {
-            return webView.RegisterNativeFunction(name);
+            return webView.RemoveNativeFunction(name);
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace com.dallato.app
 					new StackLayout {
 						Orientation = StackOrientation.Horizontal, 
 						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Padding=new Thickness(UIConstants.Instance.Height_TilteBar_Padding_Top,UIConstants.Instance.Height_TilteBar_Padding_Bottom),
+						Padding=new Thickness(0,UIConstants.Instance.Height_TilteBar_Padding_Top,0,UIConstants.Instance.Height_TilteBar_Padding_Bottom),
 						Children = {
 							slLeft,
 							slCenter,

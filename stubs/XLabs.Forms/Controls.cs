@@ -34,7 +34,7 @@ namespace XLabs.Forms.Controls
 
         public bool RemoveCallback(string name) => callbacks.Remove(name);
 
-        public bool RegisterNativeFunction(string name) => callbacks.Remove(name);
+        public bool RemoveNativeFunction(string name) => callbacks.Remove(name);
 
         public void CallJsFunction(string funcName, params object[] parameters) =>
             JavaScriptRequested?.Invoke(this, new JavaScriptEventArgs(funcName, parameters, null));

@@ -232,6 +232,7 @@ public static class Backend
         });
         app.MapGet("/api/user/intro/updatepassword/{phone}/{password}/{checkCode}", (long phone, string password, string checkCode) =>
         {
+            password = Uri.UnescapeDataString(password);
             lock (Lock)
             {
                 if (!CheckCodes.TryGetValue(phone, out var code) || code != checkCode)

@@ -74,16 +74,18 @@ namespace com.dallato.app.Service
 				Children ={slText }
 			});
 			RootGrid.Children.Add (rootPanel);
-			await slText.FadeTo (0.7);
-			// _lastGrid is assigned after the fade-in is awaited, so a HideModal call made during
-			// the fade still removes the panel from whichever grid was recorded before.
+			// _lastGrid is assigned before the fade-in, so a HideModal call made during the fade
+			// removes the panel from this grid.
 			_lastGrid = RootGrid;
+			await slText.FadeTo (0.7);
 			Device.StartTimer(TimeSpan.FromMilliseconds(milliseconds), () => 
 				{
 					Device.BeginInvokeOnMainThread(async () => 
 						{
 							await slText.FadeTo (0);
-							HideModal ();
+							// Only the toast is hidden: a modal or menu shown since then stays.
+							if (rootPanel.Children.Count == 1 && rootPanel.Children[0] == slText.Parent)
+								HideModal ();
 						});
 					// Returning false makes the timer fire only once.
 					return false;

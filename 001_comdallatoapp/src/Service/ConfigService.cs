@@ -17,8 +17,8 @@ namespace com.dallato.app.Service
 		private ConfigService ()
 		{
 			if (string.IsNullOrEmpty (RestApiServer)) {
-				RestApiServer = "http://api.service.example/";
-				HtmlServerRoot = "http://html.service.example/";
+				RestApiServer = "https://api.service.example/";
+				HtmlServerRoot = "https://html.service.example/";
 				HtmlCache = true;
 			}
 		}
@@ -30,20 +30,20 @@ namespace com.dallato.app.Service
 
 		public void SetAppStoreConfig(){
 			HtmlCache = false;
-			RestApiServer = "http://store-api.service.example/";
-			HtmlServerRoot = "http://store-html.service.example/";
+			RestApiServer = "https://store-api.service.example/";
+			HtmlServerRoot = "https://store-html.service.example/";
 		}
 
 		public void SetTestConfig(){
 			HtmlCache = false;
-			RestApiServer = "http://test-api.service.example/";
-			HtmlServerRoot = "http://test-html.service.example/";
+			RestApiServer = "https://test-api.service.example/";
+			HtmlServerRoot = "https://test-html.service.example/";
 		}
 
 		public void SetProductConfig(){
 			HtmlCache = true;
-			RestApiServer = "http://api.service.example/";
-			HtmlServerRoot = "http://html.service.example/";
+			RestApiServer = "https://api.service.example/";
+			HtmlServerRoot = "https://html.service.example/";
 		}
 
 		public bool HtmlCache

@@ -106,107 +106,107 @@ namespace com.dallato.app.Service
 				//regFinally.html
 				var url = server + "regFinally.html";
 				var file = await FileService.CreateHtmlFile("regFinally.html");
-				Download(url, file);
+				await Download(url, file);
 
 				//regFirst.html
 				url = server + "regFirst.html";
 				file = await FileService.CreateHtmlFile("regFirst.html");
-				Download(url, file);
+				await Download(url, file);
 
 				//forgetPassword.html
 				url = server + "forgetPassword.html";
 				file = await FileService.CreateHtmlFile("forgetPassword.html");
-				Download(url, file);
+				await Download(url, file);
 
 				//hammer.js
 				url = server + "js/hammer.js";
 				file = await FileService.CreateHtmlJsFile("hammer.js");
-				Download(url, file);
+				await Download(url, file);
 
 				//iscroll-zoom.js
 				url = server + "js/iscroll-zoom.js";
 				file = await FileService.CreateHtmlJsFile("iscroll-zoom.js");
-				Download(url, file);
+				await Download(url, file);
 
 				//jquery.photoClip.js
 				url = server + "js/jquery.photoClip.js";
 				file = await FileService.CreateHtmlJsFile("jquery.photoClip.js");
-				Download(url, file);
+				await Download(url, file);
 
 				//app.js
 				url = server + "js/app.js";
 				file = await FileService.CreateHtmlJsFile("app.js");
-				Download(url, file);
+				await Download(url, file);
 
 				//city.data-3.js
 				url = server + "js/city.data-3.js";
 				file = await FileService.CreateHtmlJsFile("city.data-3.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//common.js
 				url = server + "js/common.js";
 				file = await FileService.CreateHtmlJsFile("common.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//dropload.js
 				url = server + "js/dropload.js";
 				file = await FileService.CreateHtmlJsFile("dropload.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//idangerous.swiper.min.js
 				url = server + "js/idangerous.swiper.min.js";
 				file = await FileService.CreateHtmlJsFile("idangerous.swiper.min.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//jquery.min.js
 				url = server + "js/jquery.min.js";
 				file = await FileService.CreateHtmlJsFile("jquery.min.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//jquery.smint.js
 				url = server + "js/jquery.smint.js";
 				file = await FileService.CreateHtmlJsFile("jquery.smint.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//jquery.tmpl.js
 				url = server + "js/jquery.tmpl.js";
 				file = await FileService.CreateHtmlJsFile("jquery.tmpl.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.lazyload.img.js
 				url = server + "js/mui.lazyload.img.js";
 				file = await FileService.CreateHtmlJsFile("mui.lazyload.img.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.lazyload.js
 				url = server + "js/mui.lazyload.js";
 				file = await FileService.CreateHtmlJsFile("mui.lazyload.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.min.js
 				url = server + "js/mui.min.js";
 				file = await FileService.CreateHtmlJsFile("mui.min.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.picker.js
 				url = server + "js/mui.picker.js";
 				file = await FileService.CreateHtmlJsFile("mui.picker.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.picker.min.js
 				url = server + "js/mui.picker.min.js";
 				file = await FileService.CreateHtmlJsFile("mui.picker.min.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.poppicker.js
 				url = server + "js/mui.poppicker.js";
 				file = await FileService.CreateHtmlJsFile("mui.poppicker.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.previewimage.js
 				url = server + "js/mui.previewimage.js";
 				file = await FileService.CreateHtmlJsFile("mui.previewimage.js");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.zoom.js
 				url = server + "js/mui.zoom.js";
@@ -226,7 +226,7 @@ namespace com.dallato.app.Service
 				//loading.gif
 				var url = server + "img/loading.gif";
 				var file = await FileService.CreateHtmlImgFile("loading.gif");
-				Download(url, file);
+				await Download(url, file);
 
 				//logo.png
 				url = server + "img/logo.png";
@@ -251,22 +251,22 @@ namespace com.dallato.app.Service
 				//common.css
 				var url = server + "css/common.css";
 				var file = await FileService.CreateHtmlCssFile("common.css");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.poppicker.css
 				url = server + "css/mui.poppicker.css";
 				file = await FileService.CreateHtmlCssFile("mui.poppicker.css");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.picker.css
 				url = server + "css/mui.picker.css";
 				file = await FileService.CreateHtmlCssFile("mui.picker.css");
-				Download (url, file);
+				await Download (url, file);
 
 				//mui.picker.min.css
 				url = server + "css/mui.picker.min.css";
 				file = await FileService.CreateHtmlCssFile("mui.picker.min.css");
-				Download (url, file);
+				await Download (url, file);
 
 				//icomoon.ttf
 				url = server + "css/icomoon.ttf";

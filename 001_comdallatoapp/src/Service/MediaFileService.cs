@@ -65,7 +65,7 @@ namespace com.dallato.app.Service
 
         public async Task<Byte[]> DownloadFile(string url)
         {
-            System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+            using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
             var data = await http.GetByteArrayAsync(url);
             Logger.Debug(data.Length + ":" + url);
             return data;
@@ -93,9 +93,9 @@ namespace com.dallato.app.Service
 
             try
             {
-                System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
+                using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
                 http.DefaultRequestHeaders.Add("dallato_api_token", token.Token);
-                MultipartFormDataContent mulitPart = new MultipartFormDataContent("--");
+                using MultipartFormDataContent mulitPart = new MultipartFormDataContent("--");
                 mulitPart.Add(new StreamContent(new MemoryStream(fileBytes)), "uploadfile", filename);
                 // The expiry in days is sent as the last path segment, so the server sets
                 // retention from the URL, not from a form field.

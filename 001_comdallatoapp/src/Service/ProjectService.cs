@@ -273,7 +273,7 @@ namespace com.dallato.app.Service
         /// <param name="projectName">项目查询条件</param>
         public async Task<DallatoResult<System.Collections.Generic.List<project_info>>> QueryProjectByName_Server(string projectName)
         {
-            return await ApiRestClient.Instance.RestClient.PostAsync<DallatoResult<System.Collections.Generic.List<project_info>>>(string.Format(ApiGetProjectByName, projectName));
+            return await ApiRestClient.Instance.RestClient.PostAsync<DallatoResult<System.Collections.Generic.List<project_info>>>(string.Format(ApiGetProjectByName, Uri.EscapeDataString(projectName)));
         }
         /// <summary>
         /// 修改项目基本信息(服务端)
@@ -828,6 +828,10 @@ namespace com.dallato.app.Service
                 };
                 ProjectInfoDao pDao = new ProjectInfoDao();
                 pDao.UpdateOrInsert(po);
+                // The cached view model holds the name and icon, so it is dropped for the current
+                // project.
+                if (projectId == this.CurrentProjectId)
+                    _currentProjectInfo = null;
 
                 result.statusCode = StatusCode.CODE_成功;
                 result.data = po;
@@ -983,10 +987,12 @@ namespace com.dallato.app.Service
             try
             {
                 ProjectMemberDao pmDao = new ProjectMemberDao();
-                // Local members are cleared before the server is called. If the call throws, the
-                // project has no cached members until a later refresh succeeds.
-                this.ClearProjectMembers(projectId);
+                // Local members are cleared only after the server has answered with the list, so a
+                // failed call keeps the cached members.
                 var serverResult = await this.GetProjectMembers_Server(projectId);
+                if (serverResult.statusCode != StatusCode.CODE_成功)
+                    throw new Exception(serverResult.statusMessage);
+                this.ClearProjectMembers(projectId);
                 //批量插入表
                 pmDao.InsertAll(from m in serverResult.data
                                 select new ProjectMember()
@@ -1074,11 +1080,13 @@ namespace com.dallato.app.Service
             try
             {
 
-                // The existing rows are cleared first, then the full list from the server replaces
-                // them.
-                this.ClearProjectJoinRequests(projectId);
+                // The existing rows are cleared once the server has answered, then the full list
+                // from the server replaces them.
                 ProjectJoinRequestDao pjDao = new ProjectJoinRequestDao();
                 var serverResult = await this.GetProjectJoinRequests_Server(projectId);
+                if (serverResult.statusCode != StatusCode.CODE_成功)
+                    throw new Exception(serverResult.statusMessage);
+                this.ClearProjectJoinRequests(projectId);
                 //先清空所有，然后批量插入
                 pjDao.InsertAll(from j in serverResult.data
                                 select new ProjectJoinRequest()

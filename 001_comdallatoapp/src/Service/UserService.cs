@@ -171,7 +171,7 @@ namespace com.dallato.app.Service
             {
                 //关闭弹窗提示
                 UserDialogs.Instance.HideLoading();
-                return null;
+                throw;
             }
         }
 
@@ -283,6 +283,7 @@ namespace com.dallato.app.Service
 
 			var remoteUii = await GetUserIntro_Server (userId);
 			var newDate = remoteUii.data;
+			if (newDate == null) return false;
 
 			//仅仅缓存Po里面的数据，对于有List的，是缓存成String
 			dao.UpdateOrInsert(new com.dallato.app.Po.UserIntroInfo
@@ -352,7 +353,7 @@ namespace com.dallato.app.Service
         {
             return await ApiRestClient.Instance.RestClient.GetAsync<com.dallato.app.Model.DallatoResultBoolean>(
 
-                string.Format(this.ApiUpdatePassword, model.phone_num,model.password,model.checkCode));
+                string.Format(this.ApiUpdatePassword, model.phone_num, Uri.EscapeDataString(model.password), Uri.EscapeDataString(model.checkCode)));
 
         }
 

@@ -75,6 +75,7 @@ namespace com.dallato.app.Pages.Login
 			catch (Exception ex)
 			{
 				Logger.Debug(ex.Message);
+				UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
 			}
 
 		}

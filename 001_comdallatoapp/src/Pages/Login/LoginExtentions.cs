@@ -111,7 +111,7 @@ namespace com.dallato.app.Pages.Login
 					// user info are stored here, and WechatLogin is left to other code.
 					if (Device.OS == TargetPlatform.iOS)
 					{
-						WechatLogin();
+						Instance.WechatLogin();
 					}
 
 
@@ -256,14 +256,17 @@ namespace com.dallato.app.Pages.Login
 					try
 					{
 						// The check code request expects the phone number as a long; parse
-						// failures and server errors are only logged, so the page sees no result.
+						// failures and server errors are shown as a toast.
 						long c = long.Parse(data);
 						var result =  await UserService.Instance.SendCheckCode_Server(c);
 						Logger.Debug(result.statusCode);
+						if (result.statusCode != StatusCode.CODE_成功)
+							UserDialogs.Instance.WarnToast("错误", result.statusMessage);
 					}
 					catch (Exception ex)
 					{
 						Logger.Debug(ex.Message);
+						UserDialogs.Instance.WarnToast("错误", ex.Message);
 					}
 				};
 			}
@@ -330,11 +333,11 @@ namespace com.dallato.app.Pages.Login
                             case StatusCode.CODE_成功:
 
                                 _token = result.data;
-                                // The per-user database must be switched before the services
-                                // initialise, so they read and write that user's data.
-                                DependencyService.Get<ISQLite>().SwitchUserDb(result.data.UserId);
                                 if (_token != null)
                                 {
+                                    // The per-user database must be switched before the services
+                                    // initialise, so they read and write that user's data.
+                                    DependencyService.Get<ISQLite>().SwitchUserDb(_token.UserId);
                                     // The token header is set before the service Init calls, which
                                     // need an authenticated client.
                                     ApiRestClient.Instance.ResetTokenHeader(_token.Token);
@@ -512,37 +515,44 @@ namespace com.dallato.app.Pages.Login
 		/// </summary>
 		async void AfterLogin(AccessTokenData token) 
 		{
-			var updated = await UserService.Instance.UpdateUserInfo(token.UserId);
-			if (!updated)
-            {
-                UserDialogs.Instance.WarnToast("更新当前用户信息失败");
-                return;
-            }
-			var userInfo = await UserService.Instance.GetUserIntro(token.UserId);
-			if (userInfo.icon_id == 0)
+			try
 			{
-				_token = token;
-
-				UserDialogs.Instance.WarnToast("需要填写用户信息");
-				LoadUrl("regFinally.html");
-
-			}
-			else
-			{
-				// Sets the session and registers the push token only for a complete profile.
-				UserService.Instance.AccessToken = token;
-				XgService.Instance.RegisterToken();
-				
-				if (_isMainPage || Device.OS == TargetPlatform.Android)
+				var updated = await UserService.Instance.UpdateUserInfo(token.UserId);
+				if (!updated)
+	            {
+	                UserDialogs.Instance.WarnToast("更新当前用户信息失败");
+	                return;
+	            }
+				var userInfo = await UserService.Instance.GetUserIntro(token.UserId);
+				if (userInfo.icon_id == 0)
 				{
-					Application.Current.MainPage = new NavigationPage(new HomePage());
+					_token = token;
+
+					UserDialogs.Instance.WarnToast("需要填写用户信息");
+					LoadUrl("regFinally.html");
+
 				}
 				else
 				{
-					AppHelper.HomePage.TransToProjectPage();
-					AppHelper.HomePage.RefreshProject();
-					AppHelper.PopPage(Page);
+					// Sets the session and registers the push token only for a complete profile.
+					UserService.Instance.AccessToken = token;
+					XgService.Instance.RegisterToken();
+				
+					if (_isMainPage || Device.OS == TargetPlatform.Android)
+					{
+						Application.Current.MainPage = new NavigationPage(new HomePage());
+					}
+					else
+					{
+						AppHelper.HomePage.TransToProjectPage();
+						AppHelper.HomePage.RefreshProject();
+						AppHelper.PopPage(Page);
+					}
 				}
+			}
+			catch (Exception ex)
+			{
+				Common.ExceptionToastHelper.Toast(ex);
 			}
 		}
 
@@ -583,7 +593,7 @@ namespace com.dallato.app.Pages.Login
 							default:
 								break;
 						}
-						Logger.Debug(_file.Path);
+						Logger.Debug(_file?.Path);
 						
 						// After a picture is chosen the crop page is pushed; the cropped file
 						// becomes the avatar used by UpdateUserInfoAction.

@@ -404,8 +404,8 @@ namespace com.dallato.app.Pages.Message
                     Logger.Debug(iconIds.Count.ToString());
                                 // Checks the limit of 9 before opening the picker, so no photo is
                                 // taken or uploaded once the limit is reached. Each successful
-                                // upload adds exactly one id, so the count reaches 9 exactly.
-                                if(iconIds.Count==9)
+                                // upload adds exactly one id.
+                                if(iconIds.Count>=9)
                                 {
                                     await Page.DisplayAlert("提示", "图片最多能上传9张", "确定");
                                     return;
@@ -471,8 +471,9 @@ namespace com.dallato.app.Pages.Message
                                             result.data = new { id = iconUploadResult.Id };
                                             result.statusCode = StatusCode.CODE_成功;
                                             // The id is recorded only after a successful upload. A
-                                            // failed upload throws into the catch, which only logs
-                                            // it, so iconIds and the page stay consistent.
+                                            // failed upload throws into the catch, which logs it
+                                            // and shows a toast, so iconIds and the page stay
+                                            // consistent.
                                             iconIds.Add(iconUploadResult.Id);
                                             IsDirty = true;
                                             CallbackFunction("enclosure_callback", result);
@@ -486,6 +487,7 @@ namespace com.dallato.app.Pages.Message
                                 catch (Exception ex)
                                 {
                                     Logger.Debug(ex.Message);
+                                    UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
                                 }
                      };
             }

@@ -83,7 +83,7 @@ namespace com.dallato.app.Pages.Message
                         if (RevokeOrConfirm)
                         {
                             // Blocks a second tap while the confirm request is in flight; it is
-                            // only reset on an exception, as the page closes on every other path.
+                            // reset when the request fails, as the page closes on every other path.
                             if (IsSubmiting) return;
                             IsSubmiting = true;
                             var result = await NoticeService.Instance.NoticeConfirm(message);
@@ -91,8 +91,13 @@ namespace com.dallato.app.Pages.Message
                             {
                                 ProjectMessageService.Instance.MessageConfirmed(message, true);
                             }
-                            // The page closes whether or not the server accepted, but only success
-                            // marks the local message confirmed.
+                            else
+                            {
+                                // A refused confirmation keeps the page open and says why.
+                                IsSubmiting = false;
+                                UserDialogs.Instance.WarnToast("错误", result.statusMessage, 3000);
+                                return;
+                            }
                             DoCloseEventHandler();
                             AppHelper.PopPage(Page);
                         }
@@ -283,24 +288,31 @@ namespace com.dallato.app.Pages.Message
         {
             // Rereads the message before each load so confirm or comment changes made elsewhere
             // show up.
-            message = ProjectMessageService.Instance.GetMessage(message.id);
-
-            var noticeInfo = serializer.Deserialize<NoticeInfo>(message.body);
-
-            var result = await NoticeService.Instance.GetNoticeUsers_Server(noticeInfo.id);
-            var result2 = result;
-            if (result2.statusCode == StatusCode.CODE_成功)
+            try
             {
-                var users = result2.data;
-                // Splits recipients by the server's confirmed flag; the page labels these read and
-                // unread.
-                var readList = users.Where(t => t.confirmed).ToList();
-                var unReadList = users.Where(t => !t.confirmed).ToList();
-                CallbackFunction("loaddata", new { msg=message, read= readList, unread= unReadList});
+                message = ProjectMessageService.Instance.GetMessage(message.id);
+
+                var noticeInfo = serializer.Deserialize<NoticeInfo>(message.body);
+
+                var result = await NoticeService.Instance.GetNoticeUsers_Server(noticeInfo.id);
+                var result2 = result;
+                if (result2.statusCode == StatusCode.CODE_成功)
+                {
+                    var users = result2.data;
+                    // Splits recipients by the server's confirmed flag; the page labels these read and
+                    // unread.
+                    var readList = users.Where(t => t.confirmed).ToList();
+                    var unReadList = users.Where(t => !t.confirmed).ToList();
+                    CallbackFunction("loaddata", new { msg=message, read= readList, unread= unReadList});
+                }
+                else
+                {
+                    UserDialogs.Instance.WarnToast("错误", result2.statusMessage, 3000);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                UserDialogs.Instance.WarnToast("错误", result2.statusMessage, 3000);
+                UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
             }
         }
 

@@ -35,8 +35,7 @@ namespace com.dallato.app.Pages.Message
             {
                 try
                 {
-                    // messId is never assigned here (CheckJoinAction declares its own local), so
-                    // this stays 0 and the update is skipped.
+                    // messId is the message CheckJoinAction last opened; 0 skips the update.
                     if(messId!=0)
                     {
                         CallbackFunction("update_message", ProjectMessageService.Instance.GetMessage(messId));
@@ -111,7 +110,7 @@ namespace com.dallato.app.Pages.Message
             {
                 return (data) =>
                 {
-                    long messId = long.Parse(data);
+                    messId = long.Parse(data);
                     var message=ProjectMessageService.Instance.GetMessage(messId);
                     // Approval page takes the notice's outer id and the local message id; on close
                     // the message is reread so its updated status shows.

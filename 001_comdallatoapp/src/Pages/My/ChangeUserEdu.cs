@@ -232,7 +232,7 @@ namespace com.dallato.app.Pages.My
             get
             {
                 // data is the id of the entry to delete. Parse failures and service errors are
-                // only logged.
+                // logged and shown as a toast.
                 return async data =>
                 {
                     try
@@ -259,6 +259,7 @@ namespace com.dallato.app.Pages.My
                     catch (Exception exception)
                     {
                         Logger.Debug(exception.Message);                        
+                        UserDialogs.Instance.WarnToast("错误", exception.Message, 3000);
                     }
                     
                 };
@@ -267,20 +268,27 @@ namespace com.dallato.app.Pages.My
 
         /// <summary>
         /// For an edit, the entry is found in the user's serialized education list by user id and
-        /// entry id. First() throws if the entry is missing. Because this is async void, that
-        /// exception escapes unhandled.
+        /// entry id. First() throws if the entry is missing; that and a failed user lookup are
+        /// shown as a toast.
         /// </summary>
         public override async void DoLoadFinished()
         {
             base.DoLoadFinished();
             if (userEdu.id > 0)
             {
-                var user = await UserService.Instance.GetUserIntro(userEdu.user_id);
-                var info = Deserialize<List<user_edu>>(user.user_edu).Where(e => e.user_id == userEdu.user_id && e.id == userEdu.id).First();
-                // The fetched record replaces the placeholder, so saving sends the full existing
-                // entry rather than only its id.
-                userEdu = info;
-                CallbackFunction("loaddata", info);
+                try
+                {
+                    var user = await UserService.Instance.GetUserIntro(userEdu.user_id);
+                    var info = Deserialize<List<user_edu>>(user.user_edu).Where(e => e.user_id == userEdu.user_id && e.id == userEdu.id).First();
+                    // The fetched record replaces the placeholder, so saving sends the full existing
+                    // entry rather than only its id.
+                    userEdu = info;
+                    CallbackFunction("loaddata", info);
+                }
+                catch (Exception ex)
+                {
+                    UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
+                }
             }
             else
             {

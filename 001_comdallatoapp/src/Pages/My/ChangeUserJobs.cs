@@ -158,7 +158,7 @@ namespace com.dallato.app.Pages.My
                     try
                     {
                         // data is the id of the entry to delete. Parse and service exceptions are
-                        // only logged.
+                        // logged and shown as a toast.
                         var option = await Page.DisplayAlert("提示", "确定删除当前项目经历？", "确定", "取消");
                         if (!option)
                             return;
@@ -180,6 +180,7 @@ namespace com.dallato.app.Pages.My
                     catch (Exception exception)
                     {
                         Logger.Debug(exception.Message);
+                        UserDialogs.Instance.WarnToast("错误", exception.Message, 3000);
                     }
                     
                 };
@@ -191,15 +192,22 @@ namespace com.dallato.app.Pages.My
             base.DoLoadFinished();
             if (userJobs.id > 0)
             {
-                var user = await UserService.Instance.GetUserIntro(userJobs.user_id);
-                // First() throws if the entry is not in the user's list. Because this method is
-                // async void, that exception is not caught here.
-                var info =
-                    Deserialize<List<user_jobs>>(user.user_jobs).Where(e => e.user_id == userJobs.user_id && e.id == userJobs.id).First();
-                // Replacing the placeholder keeps every field of the existing entry for the next
-                // save.
-                userJobs = info;
-                CallbackFunction("loaddata", info);
+                try
+                {
+                    var user = await UserService.Instance.GetUserIntro(userJobs.user_id);
+                    // First() throws if the entry is not in the user's list; that and a failed user
+                    // lookup are shown as a toast.
+                    var info =
+                        Deserialize<List<user_jobs>>(user.user_jobs).Where(e => e.user_id == userJobs.user_id && e.id == userJobs.id).First();
+                    // Replacing the placeholder keeps every field of the existing entry for the next
+                    // save.
+                    userJobs = info;
+                    CallbackFunction("loaddata", info);
+                }
+                catch (Exception ex)
+                {
+                    UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
+                }
             }
             else
             {

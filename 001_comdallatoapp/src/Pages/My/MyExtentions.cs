@@ -271,36 +271,40 @@ namespace com.dallato.app.Pages.My
 							// file, not the original, is what gets resized and sent.
 							cie.OnClipFinish += async (object r, EventArgs e) => {
 
-								_iconFile = cie.ClipLocalFilename;
-								var fileinfo = await PCLStorage.FileSystem.Current.GetFileFromPathAsync (_iconFile);
+								try {
+									_iconFile = cie.ClipLocalFilename;
+									var fileinfo = await PCLStorage.FileSystem.Current.GetFileFromPathAsync (_iconFile);
 
-								using (var stream = await fileinfo.OpenAsync (PCLStorage.FileAccess.Read)) {
+									using (var stream = await fileinfo.OpenAsync (PCLStorage.FileAccess.Read)) {
 
-									if (_iconFile != null) {
-										var imageBytes = await DependencyService.Get<IImageResizer> ().ResizeImage (_iconFile, 400, 400);
-										var mediaService = Service.MediaFileService.Instance;
-										var ret = await mediaService.Upload ("icon.jpg", imageBytes, 0);
+										if (_iconFile != null) {
+											var imageBytes = await DependencyService.Get<IImageResizer> ().ResizeImage (_iconFile, 400, 400);
+											var mediaService = Service.MediaFileService.Instance;
+											var ret = await mediaService.Upload ("icon.jpg", imageBytes, 0);
 
-										var ui = await  Service.UserService.Instance.GetUserIntro (Service.UserService.Instance.CurrentUserId);
-										ui.icon_id = ret.Id;
-										var reso = await Service.UserService.Instance.PutUserInfo (ui);
-										if (reso.statusCode == StatusCode.CODE_成功) {
-											var resobj = new DallatoResultString ();
-											resobj.data = ret.Id.ToString ();
-											resobj.statusCode = StatusCode.CODE_成功;
-											// The page receives the new icon id only after the
-											// profile save succeeds.
-											CallbackFunction ("editIcon_callback", ret.Id);												
+											var ui = await  Service.UserService.Instance.GetUserIntro (Service.UserService.Instance.CurrentUserId);
+											ui.icon_id = ret.Id;
+											var reso = await Service.UserService.Instance.PutUserInfo (ui);
+											if (reso.statusCode == StatusCode.CODE_成功) {
+												var resobj = new DallatoResultString ();
+												resobj.data = ret.Id.ToString ();
+												resobj.statusCode = StatusCode.CODE_成功;
+												// The page receives the new icon id only after the
+												// profile save succeeds.
+												CallbackFunction ("editIcon_callback", ret.Id);												
+
+											} else {
+												UserDialogs.Instance.WarnToast ("图片保存失败", null, 3000);
+
+											} 
 
 										} else {
 											UserDialogs.Instance.WarnToast ("图片保存失败", null, 3000);
 
 										} 
-
-									} else {
-										UserDialogs.Instance.WarnToast ("图片保存失败", null, 3000);
-
-									} 
+									}
+								} catch (Exception ex) {
+									UserDialogs.Instance.WarnToast ("错误", ex.Message, 3000);
 								}
 
 
@@ -369,9 +373,11 @@ namespace com.dallato.app.Pages.My
 						}
 						userInfo.sex=sex;
 						var resp = await Service.UserService.Instance.PutUserInfo (userInfo);
-						// The page gets the chosen value even when PutUserInfo reports a failure,
-						// because resp is never checked.
-						CallbackFunction ("editSex_callback",sex);
+						// The page gets the chosen value only when PutUserInfo succeeds.
+						if (resp.statusCode == StatusCode.CODE_成功)
+							CallbackFunction ("editSex_callback",sex);
+						else
+							UserDialogs.Instance.WarnToast("错误",resp.statusMessage,3000);
 
 
 					}catch(Exception e)

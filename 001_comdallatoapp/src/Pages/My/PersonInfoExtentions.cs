@@ -137,9 +137,10 @@ namespace com.dallato.app.Pages.My
             {
                 return (data) =>
                 {
-                    // Uses the project member's phone, so this only works when pm was found; with
-                    // pm null it throws.
-                    Resolver.Resolve<IPhoneService>().DialNumber(pm.phone_num.ToString());
+                    // Uses the project member's phone, so this only works when pm was found; a
+                    // person outside the current project has no number to dial.
+                    if (pm != null)
+                        Resolver.Resolve<IPhoneService>().DialNumber(pm.phone_num.ToString());
                 };
             }
         }

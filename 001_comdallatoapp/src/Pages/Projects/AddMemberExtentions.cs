@@ -108,9 +108,9 @@ namespace com.dallato.app.Pages.Projects
 							Logger.Debug(title);
 							member.jobIds = str;
 							member.job_custom_titles = title;
-							// The regex allows a leading "+", which long.Parse rejects; that
-							// exception goes to the catch and shows a toast.
-							member.phoneNumber = long.Parse(phoneNum);
+							// The regex allows a prefix ("+86", "86" or "0") before the 11-digit
+							// number, which is its last 11 characters.
+							member.phoneNumber = long.Parse(phoneNum.Substring(phoneNum.Length - 11));
 							var response = await ProjectService.Instance.InvitationMember_Server ( member );
 							var result = response ;
 							if ( result.statusCode == com.dallato.app.Model.StatusCode.CODE_成功 )
@@ -207,7 +207,7 @@ namespace com.dallato.app.Pages.Projects
 				ProjectJob _projectjob = new ProjectJob()
 				{
 					JobId = jid,
-					JobTitle = lstTags.Count > i + 1 ? lstTags[i] : ""
+					JobTitle = lstTags.Count > i ? lstTags[i] : ""
 				};
 				_selectedUsers.Add(_projectjob);
 			}

@@ -98,8 +98,8 @@ namespace com.dallato.app.Pages.Projects
                 return async data =>
                 {
 
-                    // Every path below must call HideLoading. An exception from the search call
-                    // skips it and is not caught here.
+                    // Every path below must call HideLoading, including an exception from the
+                    // search call.
                     UserDialogs.Instance.ShowLoading("搜索中...");
 
                     // An empty search is rejected before any server call.
@@ -110,18 +110,26 @@ namespace com.dallato.app.Pages.Projects
                         return;
                     }
 
-                    var result = await ProjectService.Instance.QueryProjectByName_Server(data);
-                    if (result.statusCode == StatusCode.CODE_成功)
+                    try
                     {
-                        CallbackFunction("queryJoin_callback", result.data);
+                        var result = await ProjectService.Instance.QueryProjectByName_Server(data);
+                        if (result.statusCode == StatusCode.CODE_成功)
+                        {
+                            CallbackFunction("queryJoin_callback", result.data);
 
-                        UserDialogs.Instance.HideLoading();
+                            UserDialogs.Instance.HideLoading();
+                        }
+                        else
+                        {
+                            UserDialogs.Instance.HideLoading();
+
+                            UserDialogs.Instance.WarnToast(result.statusMessage);
+                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
                         UserDialogs.Instance.HideLoading();
-
-                        UserDialogs.Instance.WarnToast(result.statusMessage);
+                        Common.ExceptionToastHelper.Toast(ex);
                     }
                 };
             }

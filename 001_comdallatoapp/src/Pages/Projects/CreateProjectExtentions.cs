@@ -210,23 +210,31 @@ namespace com.dallato.app.Pages.Projects
 
                             var cie = new Login.ClipImageExtentions(localImageFile);
                             // Runs after cropping. icon_id changes only after the upload returns,
-                            // so a failed upload leaves the previous icon in place.
+                            // so a failed upload leaves the previous icon in place and shows a
+                            // toast.
                             cie.OnClipFinish += async (r, e) =>
                             {
-                                _iconFile = cie.ClipLocalFilename;
-                                var iconImagedFile = await FileSystem.Current.GetFileFromPathAsync(_iconFile);
-
-                                if (_iconFile != null)
+                                try
                                 {
-                                    var imgBytes = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, maxWidth: 400, maxHeight: 400);
-                                    // 7 is passed through unchanged to the upload service.
-                                    AttachmentModel attch = await MediaFileService.Instance.Upload("icon.jpg", imgBytes, 7, null);
-                                    _createProject.project.icon_id = attch.Id;
-                                    this.IsDirty = true;
-                                    Logger.Debug(attch.Url);
-                                    // Sends the attachment id, not a URL, back to the page to show
-                                    // the new icon.
-                                    this.CallbackFunction("pickimage_callback", attch.Id);
+                                    _iconFile = cie.ClipLocalFilename;
+                                    var iconImagedFile = await FileSystem.Current.GetFileFromPathAsync(_iconFile);
+
+                                    if (_iconFile != null)
+                                    {
+                                        var imgBytes = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, maxWidth: 400, maxHeight: 400);
+                                        // 7 is passed through unchanged to the upload service.
+                                        AttachmentModel attch = await MediaFileService.Instance.Upload("icon.jpg", imgBytes, 7, null);
+                                        _createProject.project.icon_id = attch.Id;
+                                        this.IsDirty = true;
+                                        Logger.Debug(attch.Url);
+                                        // Sends the attachment id, not a URL, back to the page to show
+                                        // the new icon.
+                                        this.CallbackFunction("pickimage_callback", attch.Id);
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
                                 }
                             };
 

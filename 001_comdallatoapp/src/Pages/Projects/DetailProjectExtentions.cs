@@ -119,24 +119,31 @@ namespace com.dallato.app.Pages.Projects
                 return async data =>
                 {
                     // The display name comes from the user's intro record, while the id and phone
-                    // number come from the session. Exceptions here are not caught.
-                    UserIntroInfo _userInfo = await UserService.Instance.GetUserIntro(UserService.Instance.CurrentUserId);
-                    var projectJoinModel = new CreateProjectJoinRequestModel();
-                    projectJoinModel.projectId = _projectInfo.id;
-                    projectJoinModel.userId = UserService.Instance.CurrentUserId;
-                    projectJoinModel.phoneNumber = UserService.Instance.CurrentUserPhone;
-                    projectJoinModel.userName = _userInfo.name;
-                    DallatoResultLong result = await ProjectService.Instance.CreateProjectJoinRequest(projectJoinModel);
-                    if (result.statusCode == StatusCode.CODE_成功)
+                    // number come from the session. Exceptions here are shown as a toast.
+                    try
                     {
-                        await Page.DisplayAlert("提示", "项目申请成功，请耐心等待审核", "确定");
-                        // The page closes only when the request succeeds. On failure it stays open
-                        // and shows the server's message.
-                        AppHelper.PopPage(Page);
+                        UserIntroInfo _userInfo = await UserService.Instance.GetUserIntro(UserService.Instance.CurrentUserId);
+                        var projectJoinModel = new CreateProjectJoinRequestModel();
+                        projectJoinModel.projectId = _projectInfo.id;
+                        projectJoinModel.userId = UserService.Instance.CurrentUserId;
+                        projectJoinModel.phoneNumber = UserService.Instance.CurrentUserPhone;
+                        projectJoinModel.userName = _userInfo.name;
+                        DallatoResultLong result = await ProjectService.Instance.CreateProjectJoinRequest(projectJoinModel);
+                        if (result.statusCode == StatusCode.CODE_成功)
+                        {
+                            await Page.DisplayAlert("提示", "项目申请成功，请耐心等待审核", "确定");
+                            // The page closes only when the request succeeds. On failure it stays open
+                            // and shows the server's message.
+                            AppHelper.PopPage(Page);
+                        }
+                        else
+                        {
+                            await Page.DisplayAlert("提示", result.statusMessage, "确定");
+                        }
                     }
-                    else
+                    catch (Exception exception)
                     {
-                        await Page.DisplayAlert("提示", result.statusMessage, "确定");
+                        Common.ExceptionToastHelper.Toast(exception);
                     }
                 };
             }

@@ -41,7 +41,7 @@ namespace com.dallato.app.Pages.Projects
 
 				_titleBar = page.TitleView as TitleBar;
 				_titleBar.IndicatorIcon = AweIcon.项目下拉指示符;
-				_titleBar.Title = info.name;
+				_titleBar.Title = info == null ? "" : info.name;
 
 				_lbConfirm = new Label () { Text = "拨打", TextColor = Color.White, HorizontalOptions = LayoutOptions.CenterAndExpand };
 				// InputTransparent lets taps fall through the badge to the title bar, so
@@ -70,8 +70,6 @@ namespace com.dallato.app.Pages.Projects
 						IsSubmiting = true;
 						if ( users.Count <= 0 )
 						{
-							// The flag is reset here only; after a send it stays set, so a second
-							// dial on the same page returns at once.
 							IsSubmiting = false;
 							await Page.DisplayAlert ( "提示", "请选择要拨打的人员", "确定" );
 							return;
@@ -97,7 +95,7 @@ namespace com.dallato.app.Pages.Projects
 					{
 						Logger.Debug ( ex.Message );
 					}
-
+					IsSubmiting = false;
 				} );
 
 			}

@@ -70,22 +70,27 @@ namespace com.dallato.app.Pages.Projects
 							await Page.DisplayAlert ("提示", "您没有选定组别或职位", "确认");
 							return;
 						}
-						var result = await ProjectService.Instance.AllowJoin_Server(allowJoin);
-						if (result.statusCode == Model.StatusCode.CODE_成功) {
-							// The local member list is updated from the returned data before the
-							// message is confirmed and the page closes.
-							await ProjectService.Instance.UpdateProjectMember(_joinRequest.project_id, result.data);
-							// messageId 0 means no message is tied to this request, and GetMessage
-							// is expected to return null for it.
-							var message = ProjectMessageService.Instance.GetMessage(messageId);
-							if(message!=null)
-								ProjectMessageService.Instance.MessageConfirmed(message,true);
-							DoCloseEventHandler ();
-							AppHelper.PopPage (Page);
+						try {
+							var result = await ProjectService.Instance.AllowJoin_Server(allowJoin);
+							if (result.statusCode == Model.StatusCode.CODE_成功) {
+								// The local member list is updated from the returned data before the
+								// message is confirmed and the page closes.
+								await ProjectService.Instance.UpdateProjectMember(_joinRequest.project_id, result.data);
+								// messageId 0 means no message is tied to this request, and GetMessage
+								// is expected to return null for it.
+								var message = ProjectMessageService.Instance.GetMessage(messageId);
+								if(message!=null)
+									ProjectMessageService.Instance.MessageConfirmed(message,true);
+								DoCloseEventHandler ();
+								AppHelper.PopPage (Page);
+								UserDialogs.Instance.HideLoading();
+							} else {
+								UserDialogs.Instance.HideLoading();
+								UserDialogs.Instance.WarnToast(result.statusMessage,null,3000);
+							}
+						} catch (Exception ex) {
 							UserDialogs.Instance.HideLoading();
-						} else {
-							UserDialogs.Instance.HideLoading();
-							UserDialogs.Instance.WarnToast(result.statusMessage,null,3000);
+							Common.ExceptionToastHelper.Toast(ex);
 						}
 
 					});

@@ -218,22 +218,29 @@ namespace com.dallato.app.Pages.Projects
 								// 400x400, uploaded, and its media id becomes the project icon.
 								cie.OnClipFinish += async( object r, EventArgs e ) =>
 								{
-									string _iconFile = cie.ClipLocalFilename;
-                                    var iconFiles = await FileSystem.Current.GetFileFromPathAsync(_iconFile);
-									if ( _iconFile != null )
+									try
 									{
+										string _iconFile = cie.ClipLocalFilename;
+	                                    var iconFiles = await FileSystem.Current.GetFileFromPathAsync(_iconFile);
+										if ( _iconFile != null )
+										{
                                         
-                                        var iconBuffer = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, 400, 400);
+	                                        var iconBuffer = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, 400, 400);
 
-		                                var resultInfo = await MediaFileService.Instance.Upload ( "icon.jpg", iconBuffer, FileType.Icon );
+			                                var resultInfo = await MediaFileService.Instance.Upload ( "icon.jpg", iconBuffer, FileType.Icon );
 										
 										
-										_projectInfo.icon_id = resultInfo.Id;
-										IsDirty = true;
+											_projectInfo.icon_id = resultInfo.Id;
+											IsDirty = true;
 
-										// Tells the web page to show the new icon; the change is
-										// saved only when the page's right button is pressed.
-										CallbackFunction ( "pickimage_callback", resultInfo.Id );
+											// Tells the web page to show the new icon; the change is
+											// saved only when the page's right button is pressed.
+											CallbackFunction ( "pickimage_callback", resultInfo.Id );
+										}
+									}
+									catch ( Exception ex )
+									{
+										UserDialogs.Instance.WarnToast ( "错误", ex.Message, 3000 );
 									}
 
 								};

@@ -35,8 +35,8 @@ namespace com.dallato.app.Pages.Projects
                 _projectInfo = ProjectService.Instance.GetProject(_projectId, false, false);
                 _titleBar = (Page as HybridPage.HybridPage) .TitleView as TitleBar;
                 if (_titleBar != null) {
-                    // A failed project lookup is swallowed here, leaving _projectInfo null, which
-                    // Reload then dereferences.
+                    // A failed project lookup is swallowed here, leaving _projectInfo null; Reload
+                    // then sends the project id alone.
                     _titleBar.Title = _projectInfo.name;
                 }
             } catch {
@@ -92,10 +92,10 @@ namespace com.dallato.app.Pages.Projects
             var pgs = ProjectService.Instance.GetProjectGroups(_projectId);
 			CallbackFunction("loaddata", new
 			{
-				ProjectId = _projectInfo.id,
-				Name = _projectInfo.name,
+				ProjectId = _projectId,
+				Name = _projectInfo == null ? "" : _projectInfo.name,
                 HasPrivilege = "admin",
-                Icon = _projectInfo.icon_id,
+                Icon = _projectInfo == null ? 0 : _projectInfo.icon_id,
 				ProjectGroups = pgs
 			});
         }

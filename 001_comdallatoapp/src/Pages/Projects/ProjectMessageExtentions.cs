@@ -500,10 +500,9 @@ namespace com.dallato.app.Pages.Projects
                     notice.unconfirmed_count = (short)users.Where(c => !c.confirmed).ToList().Count;
 
                     message.body = serializer.Serialize(notice);
-                    // Messages whose user list could not be fetched are dropped from this load,
-                    // and the cursor then points at the last message kept.
-                    me.Add(message);
                 }
+                // Messages whose user list could not be fetched keep their stored counts.
+                me.Add(message);
             }
             try
             {

@@ -107,8 +107,9 @@ namespace com.dallato.app.Pages.Projects
                                     UserDialogs.Instance.WarnToast("未发现可用的二维码", null, 3000);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                UserDialogs.Instance.WarnToast("错误", ex.Message, 3000);
                             }
                             break;
 

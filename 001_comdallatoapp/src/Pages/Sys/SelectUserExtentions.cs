@@ -55,7 +55,7 @@ namespace com.dallato.app.Pages.Sys
 				} else {
 					_lbConfirm.Text = "确认(" + selectUsers.Count + ")";
 				}
-				_titleBar.Title = args.projectInfo.name;
+				_titleBar.Title = args.projectInfo == null ? "" : args.projectInfo.name;
 				_titleBar.IndicatorIcon = AweIcon.项目下拉指示符;
 				_titleBar.RightView = new Frame {
 					Padding = new Thickness (8,3,8,3),
@@ -123,7 +123,7 @@ namespace com.dallato.app.Pages.Sys
 
 						// Switching to another project discards the preselection, since those
 						// users belong to the old project.
-						if(args.projectInfo.id != projectId)
+						if(args.projectInfo == null || args.projectInfo.id != projectId)
 							selectUsers = new List<SendNoticeUser>();
 						args.projectInfo = ProjectService.Instance.GetProject (projectId, false, false);
 						_titleBar.Title = args.projectInfo.name;
@@ -154,13 +154,14 @@ namespace com.dallato.app.Pages.Sys
 				return (data) => {
                     
 					// The raw string is kept as the result even if it fails to parse below; only
-					// the label falls back to no count.
+					// the label falls back to no count. An empty list clears it again.
 					args.SelectedUsers = data;
 					Logger.Debug (args.SelectedUsers);
 					IsDirty = true;
 					try {
 						var a = Deserialize<List<SendNoticeUser>> (data);
 						if (a.Count == 0) {
+							args.SelectedUsers = null;
 							_lbConfirm.Text = "确认";
 						} else {
 							_lbConfirm.Text = "确认(" + a.Count + ")";
@@ -178,9 +179,10 @@ namespace com.dallato.app.Pages.Sys
 			// The project data goes to the web page first, then the project list, then the
 			// preselected users with their project id.
 			Reload ();
-			CallbackFunction ("load_project", ProjectService.Instance.GetMyPorjectsViewModel(args.projectInfo.id) );
+			var projectId = args.projectInfo == null ? 0 : args.projectInfo.id;
+			CallbackFunction ("load_project", ProjectService.Instance.GetMyPorjectsViewModel(projectId) );
 
-			CallbackFunction ("selectuser_callback",  new{selectUsers = this.selectUsers, projectId = args.projectInfo.id});
+			CallbackFunction ("selectuser_callback",  new{selectUsers = this.selectUsers, projectId = projectId});
             
 		}
 		public void Reload ()

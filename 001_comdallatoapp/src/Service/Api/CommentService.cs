@@ -105,7 +105,7 @@ namespace com.dallato.app.Service.Api
         {
             var result = new DallatoResult<CommentInfo>();
             result.data = await PutComment(commentId);
-            result.statusCode = StatusCode.CODE_成功;
+            result.statusCode = result.data == null ? StatusCode.Comment_获取指定评论失败 : StatusCode.CODE_成功;
             return result;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using com.dallato.app.Po;
 using com.dallato.app.Service;
 
@@ -53,9 +54,8 @@ namespace com.dallato.app.ViewModel.Notice
 				return string.Format ("{0}年{1}月{2}日 {3}时{4}分", poNi.send_time.Year, poNi.send_time.Month, poNi.send_time.Day, poNi.send_time.Hour, poNi.send_time.Minute);
 			}
 			// "立即发送" marks the notice for immediate sending and resets send_time to 1970-1-1; any
-			// other text must be a date string that DateTime.Parse accepts, otherwise it throws.
-			// The string produced by the getter, e.g. "2014年12月2日 15时30分", is not that kind of
-			// date string.
+			// other text is read in the getter's format, e.g. "2014年12月2日 15时30分", or else must
+			// be a date string that DateTime.Parse accepts, otherwise it throws.
 			set{
 				if (value == "立即发送")
 				{
@@ -63,7 +63,7 @@ namespace com.dallato.app.ViewModel.Notice
 					poNi.send_time = DateTime.Parse ("1970-1-1");
 				} else {
 					poNi.is_send_now = false;
-					poNi.send_time = DateTime.Parse (value);
+					poNi.send_time = DateTime.TryParseExact (value, "yyyy年M月d日 H时m分", CultureInfo.InvariantCulture, DateTimeStyles.None, out var time) ? time : DateTime.Parse (value);
 				}
 				OnPropertyChanged ("SendType");
 			}

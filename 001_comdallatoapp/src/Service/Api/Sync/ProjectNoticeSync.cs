@@ -41,9 +41,7 @@ namespace com.dallato.app.Service.Api.Sync
                       case SyncLogSubCategoryType.通知确认_本人:
                          {
                               ProjectMessageService.Instance.Notice_Confirmed_MyConfirm(mainId);
-                              // The break leads to the fallback below, so a NoticeConfirmMy record
-                              // always returns Sync_未找到匹配的同步处理器 even after it has been applied.
-                              break;
+                              return new DallatoResultObject { statusCode = StatusCode.CODE_成功 };
                          }
 
              } 

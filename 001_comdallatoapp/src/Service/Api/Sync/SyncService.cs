@@ -221,9 +221,9 @@ namespace com.dallato.app.Service.Api.Sync
             catch (Exception ex)
             {
                 Logger.Debug(ex.Message);
-                // On an exception this returns the count read so far, not -1; rows already
-                // inserted stay in the table.
-                return resultCount;
+                // On an exception this returns -1, so Update stops fetching; rows already inserted
+                // stay in the table.
+                return -1;
             }
 
         }
