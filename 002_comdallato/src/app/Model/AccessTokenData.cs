@@ -1,5 +1,4 @@
 using System;
-using com.dallato.app.Model.Po;
 
 namespace com.dallato.app.Model
 {

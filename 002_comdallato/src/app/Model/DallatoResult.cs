@@ -184,7 +184,7 @@ namespace com.dallato.app.Model
         /// </summary>
         Project_获取本地项目申请失败 = 120010,
         /// <summary>
-        /// 120011 follows 120010 in sequence.
+        /// 获取项目失败
         /// </summary>
         Project_获取项目失败 = 120011,
 

@@ -1,4 +1,3 @@
-using com.dallato.app.Model.Po;
 using System;
 namespace com.dallato.app.Model.Comment
 {

@@ -1,6 +1,3 @@
-using com.dallato.app.Model.Po;
-using com.dallato.app.Model.Project;
-
 namespace com.dallato.app.Model.Project
 {
     /// <summary>
