@@ -59,7 +59,7 @@ namespace com.dallato.app
         /// <summary>
         /// Setting this repaints the tabs without raising any click event.
         /// </summary>
-        public PageType SeletcedPage
+        public PageType SelectedPage
         {
             get { return this.selectedPage; }
             set
@@ -92,7 +92,7 @@ namespace com.dallato.app
             {
                 HeightRequest = 0.5,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                BackgroundColor = UIConstants.Color_Spilter
+                BackgroundColor = UIConstants.Color_Splitter
             };
 
             var project = new StackLayout {

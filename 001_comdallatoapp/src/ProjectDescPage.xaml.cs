@@ -50,10 +50,10 @@ namespace com.dallato.app
 
 				// Height grows with the text: 20 chars per line at 18 units, or 30 at 12 on iOS;
 				// 400 chars gives 20*18=360, so below 220 chars the 200 floor holds.
-				var heithg =(txtDesc.Text.Length / countPerLine)* fontheight;
+				var height =(txtDesc.Text.Length / countPerLine)* fontheight;
 
-				if (heithg > 200) {
-					txtDesc.HeightRequest = heithg;
+				if (height > 200) {
+					txtDesc.HeightRequest = height;
 				}
 
 			};

@@ -103,14 +103,14 @@ namespace com.dallato.app
 					new StackLayout{
 						Orientation=StackOrientation.Horizontal,
 						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Padding=new Thickness(UIConstants.Instance.Width_TilteBar_PaddingLeftRight,0,UIConstants.Instance.Width_TilteBar_PaddingLeftRight,0),
+						Padding=new Thickness(UIConstants.Instance.Width_TitleBar_PaddingLeftRight,0,UIConstants.Instance.Width_TitleBar_PaddingLeftRight,0),
 						Children={
 							slLeft,slRight
 						}
 					},
 					new StackLayout{
-						HeightRequest = UIConstants.Instance.Height_TitleBar_SpilterHeight, 
-						BackgroundColor = UIConstants.Instance.Color_TitleBar_Spilter, 
+						HeightRequest = UIConstants.Instance.Height_TitleBar_SplitterHeight, 
+						BackgroundColor = UIConstants.Instance.Color_TitleBar_Splitter, 
 						HorizontalOptions = LayoutOptions.FillAndExpand
 					}
 				}

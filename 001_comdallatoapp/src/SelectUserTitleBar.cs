@@ -88,7 +88,7 @@ namespace com.dallato.app
 					new StackLayout {
 						Orientation = StackOrientation.Horizontal, 
 						HorizontalOptions = LayoutOptions.FillAndExpand,
-						Padding=new Thickness(0,UIConstants.Instance.Height_TilteBar_Padding_Top,0,UIConstants.Instance.Height_TilteBar_Padding_Bottom),
+						Padding=new Thickness(0,UIConstants.Instance.Height_TitleBar_Padding_Top,0,UIConstants.Instance.Height_TitleBar_Padding_Bottom),
 						Children = {
 							slLeft,
 							slCenter,
@@ -96,8 +96,8 @@ namespace com.dallato.app
 						}
 					},
 					new StackLayout{
-						HeightRequest = UIConstants.Instance.Height_TitleBar_SpilterHeight, 
-						BackgroundColor =UIConstants.Instance.Color_TitleBar_Spilter, 
+						HeightRequest = UIConstants.Instance.Height_TitleBar_SplitterHeight, 
+						BackgroundColor =UIConstants.Instance.Color_TitleBar_Splitter, 
 						HorizontalOptions = LayoutOptions.FillAndExpand 
 					}
 				}

@@ -3,5 +3,5 @@ using System;
 namespace com.dallato.app
 {
     // 开始录音
-    public delegate void StartRecordingEnevtHandler(DateTime sratTime);
+    public delegate void StartRecordingEnevtHandler(DateTime startTime);
 }

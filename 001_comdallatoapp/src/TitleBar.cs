@@ -198,13 +198,13 @@ namespace com.dallato.app
 						Orientation=StackOrientation.Horizontal,
 						HorizontalOptions=LayoutOptions.FillAndExpand,
 						VerticalOptions =LayoutOptions.FillAndExpand,
-						Padding= new Thickness(UIConstants.Instance.Width_TilteBar_PaddingLeftRight,0,UIConstants.Instance.Width_TilteBar_PaddingLeftRight,0),
+						Padding= new Thickness(UIConstants.Instance.Width_TitleBar_PaddingLeftRight,0,UIConstants.Instance.Width_TitleBar_PaddingLeftRight,0),
 						Children={ 
 							slLeft, slTitle, slRight}
 					},
 					new StackLayout{
-						HeightRequest=UIConstants.Instance.Height_TitleBar_SpilterHeight,
-						BackgroundColor=UIConstants.Instance.Color_TitleBar_Spilter,
+						HeightRequest=UIConstants.Instance.Height_TitleBar_SplitterHeight,
+						BackgroundColor=UIConstants.Instance.Color_TitleBar_Splitter,
 						VerticalOptions=LayoutOptions.End,
 						HorizontalOptions=LayoutOptions.FillAndExpand
 					}

@@ -41,10 +41,10 @@ namespace com.dallato.app
         /// </summary>
         public Color Color_PersonEditor_Background = Color_Background;
 
-        public Color Color_PersonEditor_Spilter = Color_Spilter;
+        public Color Color_PersonEditor_Splitter = Color_Splitter;
 
 
-        public double Height_PersonEditor_SpilterHeight = 0.8f;
+        public double Height_PersonEditor_SplitterHeight = 0.8f;
 
         public double Height_PersonEditor_Padding_Top = 6;
         public double Height_PersonEditor_Padding_Bottom = 6;
@@ -54,10 +54,10 @@ namespace com.dallato.app
 
 
         public static Color Color_Background = Color.White;
-        public static Color Color_Spilter = Color.FromHex("#E6E6E6");
+        public static Color Color_Splitter = Color.FromHex("#E6E6E6");
 
         /// <summary>
-        /// Must stay below Color_Background and Color_Spilter, because static initializers run in
+        /// Must stay below Color_Background and Color_Splitter, because static initializers run in
         /// text order and the constructor copies those two; placed above them, the copies would be
         /// unset.
         /// </summary>
@@ -73,10 +73,10 @@ namespace com.dallato.app
 
         public Color Color_TitleBar_Background = Color.White;
 
-        public Color Color_TitleBar_Spilter = Color.FromHex("#E6E6E6");
+        public Color Color_TitleBar_Splitter = Color.FromHex("#E6E6E6");
 
 
-        public double Height_TitleBar_SpilterHeight = 1;
+        public double Height_TitleBar_SplitterHeight = 1;
 
         public double Height_TitleBar = 50;
         public double FontSize_TitleBar_Title = 18;
@@ -84,9 +84,9 @@ namespace com.dallato.app
 
         public double Width_TitleBar_Button = 100;
 
-        public double Width_TilteBar_PaddingLeftRight = 10;
-        public double Height_TilteBar_Padding_Top = 5;
-        public double Height_TilteBar_Padding_Bottom = 6;
+        public double Width_TitleBar_PaddingLeftRight = 10;
+        public double Height_TitleBar_Padding_Top = 5;
+        public double Height_TitleBar_Padding_Bottom = 6;
 
         public double FontSize_TitleBar_LeftLabel = 24;
 

@@ -45,8 +45,8 @@ namespace com.dallato.app
 						Children={lbTitle,slValue,lbIndicator}
 					},
 					new StackLayout{
-						HeightRequest=UIConstants.Instance.Height_PersonEditor_SpilterHeight,
-						BackgroundColor=UIConstants.Color_Spilter,
+						HeightRequest=UIConstants.Instance.Height_PersonEditor_SplitterHeight,
+						BackgroundColor=UIConstants.Color_Splitter,
 						HorizontalOptions=LayoutOptions.FillAndExpand
 					},
 					slExtentions

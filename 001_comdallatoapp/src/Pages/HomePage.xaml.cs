@@ -119,7 +119,7 @@ namespace com.dallato.app.Pages
 			if (PageContainer.Content == _myPage) {
 				canClose = false;
 				NavMain_OnProjectClick (this, EventArgs.Empty);
-				navMain.SeletcedPage = PageType.Project;
+				navMain.SelectedPage = PageType.Project;
 				return true;
 			}
 
@@ -145,7 +145,7 @@ namespace com.dallato.app.Pages
 		/// 转到项目界面
 		/// </summary>
 		public void TransToProjectPage(){
-			navMain.SeletcedPage = PageType.Project;
+			navMain.SelectedPage = PageType.Project;
 			NavMain_OnProjectClick (this, null);
 		}
 

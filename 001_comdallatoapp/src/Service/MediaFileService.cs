@@ -95,11 +95,11 @@ namespace com.dallato.app.Service
             {
                 using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
                 http.DefaultRequestHeaders.Add("dallato_api_token", token.Token);
-                using MultipartFormDataContent mulitPart = new MultipartFormDataContent("--");
-                mulitPart.Add(new StreamContent(new MemoryStream(fileBytes)), "uploadfile", filename);
+                using MultipartFormDataContent multiPart = new MultipartFormDataContent("--");
+                multiPart.Add(new StreamContent(new MemoryStream(fileBytes)), "uploadfile", filename);
                 // The expiry in days is sent as the last path segment, so the server sets
                 // retention from the URL, not from a form field.
-                var res = await http.PostAsync(ApiRestClient.Instance.ApiServer + "api/notice/file/" + expireDays, mulitPart);
+                var res = await http.PostAsync(ApiRestClient.Instance.ApiServer + "api/notice/file/" + expireDays, multiPart);
                 string json = await res.Content.ReadAsStringAsync();
                 // Only the data part of the reply is returned; the status code and message in the
                 // wrapper are dropped.

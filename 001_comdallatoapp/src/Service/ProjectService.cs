@@ -318,7 +318,7 @@ namespace com.dallato.app.Service
         /// <summary>
         /// 获取我的第一个项目，按照创建时间倒序排列
         /// </summary>
-        public ProjectInfo GetDefualtProject(long userId)
+        public ProjectInfo GetDefaultProject(long userId)
         {
             ProjectInfoDao pDao = new ProjectInfoDao();
             try
@@ -549,7 +549,7 @@ namespace com.dallato.app.Service
             var pi = this.GetProject(projectId);
             if (pi != null)
             {
-                // Local clock time. GetMyPorjectsViewModel sorts the project list by this value.
+                // Local clock time. GetMyProjectsViewModel sorts the project list by this value.
                 pi.last_visit_time = DateTime.Now;
                 var dao = new ProjectInfoDao();
                 dao.Update(pi);
@@ -558,7 +558,7 @@ namespace com.dallato.app.Service
         /// <summary>
         /// 获取项目进入基本信息ViewModel
         /// </summary>
-        public List<ProjectInfoViewModel> GetMyPorjectsViewModel(long projectId = 0)
+        public List<ProjectInfoViewModel> GetMyProjectsViewModel(long projectId = 0)
         {
             long userid = UserService.Instance.CurrentUserId;
 
@@ -1030,7 +1030,7 @@ namespace com.dallato.app.Service
         /// 更新项目加入客户端本地请求(服务端到本地)
         /// </summary>
         /// <param name="projectId"></param>
-        public async Task<DallatoResult<ProjectJoinRequest>> UpdateProjectJoinRequest(long projectId, long joinReqeustId)
+        public async Task<DallatoResult<ProjectJoinRequest>> UpdateProjectJoinRequest(long projectId, long joinRequestId)
         {
             DallatoResult<ProjectJoinRequest> result = new DallatoResult<ProjectJoinRequest>();
             try
@@ -1038,7 +1038,7 @@ namespace com.dallato.app.Service
 
                 // A failed status with null data throws on the next line. The catch reports it as
                 // ProjectJoinRequestClientLocal.
-                var serverResult = await this.GetProjectJoinRequest_Server(projectId, joinReqeustId);
+                var serverResult = await this.GetProjectJoinRequest_Server(projectId, joinRequestId);
                 var joinRequest = serverResult.data;
                 ProjectJoinRequest apiModel = new ProjectJoinRequest()
                 {
@@ -1118,14 +1118,14 @@ namespace com.dallato.app.Service
         /// 删除项目加入客户端本地请求列表
         /// </summary>
         /// <param name="projectId"></param>
-        public async Task<DallatoResultBoolean> DeleteProjectJoinRequest(long projectId, long joinReqeustId)
+        public async Task<DallatoResultBoolean> DeleteProjectJoinRequest(long projectId, long joinRequestId)
         {
             DallatoResultBoolean result = new DallatoResultBoolean();
             try
             {
                 ProjectJoinRequestDao pjDao = new ProjectJoinRequestDao();
                 // A request that is already missing still counts as success.
-                var apiModel = pjDao.Get(joinReqeustId);
+                var apiModel = pjDao.Get(joinRequestId);
                 if (apiModel != null)
                 {
                     pjDao.Delete(apiModel);

@@ -131,9 +131,9 @@ namespace com.dallato.app.Service
 		}
 
 
-		private z<string, T> GetEntry<T>(string key)
+		private CacheEntry<string, T> GetEntry<T>(string key)
 		{
-			return new z<string, T>(key, this.Get<T>(key));
+			return new CacheEntry<string, T>(key, this.Get<T>(key));
 		}
 
 	}

@@ -105,14 +105,14 @@ namespace com.dallato.app.Service
             try
             {
 
-                var crypytography = DependencyService.Get<ICryptography>();
+                var cryptography = DependencyService.Get<ICryptography>();
 
                 var response = await ApiRestClient.Instance.RestClient.PostAsync<com.dallato.app.Model.DallatoResult<com.dallato.app.Model.AccessTokenData>>(this.ApiLogin, new LoginModel()
                 {
 
                     UnionId = unionId,
                     PhoneNum = PhoneNum,
-                    PasswordMd5 = crypytography.Md532(password)
+                    PasswordMd5 = cryptography.Md532(password)
                 });
 
                 Logger.Debug(response.statusCode);
@@ -282,40 +282,40 @@ namespace com.dallato.app.Service
 			var dao = new Dao.UserIntroInfoDao();
 
 			var remoteUii = await GetUserIntro_Server (userId);
-			var newDate = remoteUii.data;
-			if (newDate == null) return false;
+			var intro = remoteUii.data;
+			if (intro == null) return false;
 
 			//仅仅缓存Po里面的数据，对于有List的，是缓存成String
 			dao.UpdateOrInsert(new com.dallato.app.Po.UserIntroInfo
 			{
-				user_id = newDate.user_id,
-				name = newDate.name,
-				icon_id = newDate.icon_id,
-				qrcode_pic_id = newDate.qrcode_pic_id,
-				nickname = newDate.nickname,
-				sex = (byte)newDate.sex,
-				birthday = newDate.birthday,
-				area_country = newDate.area_country,
-				area_province = newDate.area_province,
-				area_city = newDate.area_city,
-				area_district = newDate.area_district,
-				area_address = newDate.area_address,
+				user_id = intro.user_id,
+				name = intro.name,
+				icon_id = intro.icon_id,
+				qrcode_pic_id = intro.qrcode_pic_id,
+				nickname = intro.nickname,
+				sex = (byte)intro.sex,
+				birthday = intro.birthday,
+				area_country = intro.area_country,
+				area_province = intro.area_province,
+				area_city = intro.area_city,
+				area_district = intro.area_district,
+				area_address = intro.area_address,
 
-				edu_info = newDate.edu_info,
-                user_edu = newDate.user_edu == null || newDate.user_edu.Count <= 0 ? "" : serializer.Serialize (
-																										   		  newDate.user_edu
+				edu_info = intro.edu_info,
+                user_edu = intro.user_edu == null || intro.user_edu.Count <= 0 ? "" : serializer.Serialize (
+																										   		  intro.user_edu
                                                                                                                       .OrderByDescending(e => e.startTime)
                                                                                                                       .ThenByDescending(e => e.create_time)
                                                                                                                       .ToList()),
-				job_title_ids = newDate.job_title_ids,
-				job_custom_title = newDate.job_custom_title,
-                user_jobs = newDate.user_jobs == null || newDate.user_jobs.Count <= 0 ? "" : serializer.Serialize (
-																												   		newDate.user_jobs
+				job_title_ids = intro.job_title_ids,
+				job_custom_title = intro.job_custom_title,
+                user_jobs = intro.user_jobs == null || intro.user_jobs.Count <= 0 ? "" : serializer.Serialize (
+																												   		intro.user_jobs
                                                                                                                         .OrderByDescending(e => e.startTime)
                                                                                                                         .ThenByDescending(e=>e.create_time)
                                                                                                                         .ToList()),
-				introduction = newDate.introduction,
-				update_time = newDate.update_time,
+				introduction = intro.introduction,
+				update_time = intro.update_time,
 
 				qr_url = null
 			});
@@ -372,43 +372,43 @@ namespace com.dallato.app.Service
 
 				var newData = await this.GetUserIntro_Server(id);
 
-                var newDate = newData.data;
+                var intro = newData.data;
 
-                if(newDate == null)
+                if(intro == null)
                 {
                     return null;
                 }
 
 				uii = new com.dallato.app.Po.UserIntroInfo
 				{
-					user_id = newDate.user_id,
-					name = newDate.name,
-					icon_id = newDate.icon_id,
-					qrcode_pic_id = newDate.qrcode_pic_id,
-					nickname = newDate.nickname,
-					sex = (byte)newDate.sex,
-					birthday = newDate.birthday,
-					area_country = newDate.area_country,
-					area_province = newDate.area_province,
-					area_city = newDate.area_city,
-					area_district = newDate.area_district,
-					area_address = newDate.area_address,
+					user_id = intro.user_id,
+					name = intro.name,
+					icon_id = intro.icon_id,
+					qrcode_pic_id = intro.qrcode_pic_id,
+					nickname = intro.nickname,
+					sex = (byte)intro.sex,
+					birthday = intro.birthday,
+					area_country = intro.area_country,
+					area_province = intro.area_province,
+					area_city = intro.area_city,
+					area_district = intro.area_district,
+					area_address = intro.area_address,
 
-					edu_info = newDate.edu_info,
-                    user_edu = newDate.user_edu == null || newDate.user_edu.Count <= 0 ? "" : serializer.Serialize(
-																											   		newDate.user_edu
+					edu_info = intro.edu_info,
+                    user_edu = intro.user_edu == null || intro.user_edu.Count <= 0 ? "" : serializer.Serialize(
+																											   		intro.user_edu
                                                                                                                     .OrderByDescending(e => e.startTime)
                                                                                                                     .ThenByDescending(e => e.create_time)
                                                                                                                     .ToList()),
-					job_title_ids = newDate.job_title_ids,
-					job_custom_title = newDate.job_custom_title,
-                    user_jobs = newDate.user_jobs == null || newDate.user_jobs.Count <= 0 ? "" : serializer.Serialize(
-																													   		newDate.user_jobs
+					job_title_ids = intro.job_title_ids,
+					job_custom_title = intro.job_custom_title,
+                    user_jobs = intro.user_jobs == null || intro.user_jobs.Count <= 0 ? "" : serializer.Serialize(
+																													   		intro.user_jobs
                                                                                                                     .OrderByDescending(e => e.startTime)
                                                                                                                     .ThenByDescending(e => e.create_time)
                                                                                                                     .ToList()),
-					introduction = newDate.introduction,
-					update_time = newDate.update_time,
+					introduction = intro.introduction,
+					update_time = intro.update_time,
 
 					qr_url = null
 				};

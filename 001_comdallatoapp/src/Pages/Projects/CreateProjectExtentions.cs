@@ -299,7 +299,7 @@ namespace com.dallato.app.Pages.Projects
                     // The page passes project id 0 here, since the project does not exist yet.
                     var pg = new ProjectMemberJobsExtentions(0, temporaryJobs);
 
-                    pg.OnFinishSelectJobs += SelectJos;
+                    pg.OnFinishSelectJobs += SelectJobs;
 
                     AppHelper.PushPage(pg.Page, false);
                 });
@@ -311,7 +311,7 @@ namespace com.dallato.app.Pages.Projects
         /// gives "5", but jobs 5 and 8 give "5,8," with a trailing comma. With no jobs, job_ids
         /// becomes empty and submit is blocked.
         /// </summary>
-        void SelectJos(object sender, EventArgs e)
+        void SelectJobs(object sender, EventArgs e)
         {
             try
             {

@@ -189,8 +189,8 @@ namespace com.dallato.app.Pages.Projects
 		{
 			base.DoLoadFinished ();
 			Reload ();
-			// The argument 0 is passed through to GetMyPorjectsViewModel as is.
-			CallbackFunction ( "load_project",ProjectService.Instance.GetMyPorjectsViewModel (0));
+			// The argument 0 is passed through to GetMyProjectsViewModel as is.
+			CallbackFunction ( "load_project",ProjectService.Instance.GetMyProjectsViewModel (0));
 		}
 		public void Reload ()
 		{

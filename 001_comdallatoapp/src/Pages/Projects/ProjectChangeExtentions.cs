@@ -72,9 +72,9 @@ namespace com.dallato.app.Pages.Projects
 			base.DoLoadFinished();
 			Device.BeginInvokeOnMainThread(() =>
 			{
-				// The 0 argument is passed to GetMyPorjectsViewModel as given; the list is pushed
+				// The 0 argument is passed to GetMyProjectsViewModel as given; the list is pushed
 				// to the page on the main thread.
-				CallbackFunction("loaddata", ProjectService.Instance.GetMyPorjectsViewModel(0));
+				CallbackFunction("loaddata", ProjectService.Instance.GetMyProjectsViewModel(0));
 			});
 		}
 

@@ -70,7 +70,7 @@ namespace com.dallato.app.Pages.Projects
 
         public override void RegisterExtentions()
         {
-            RegisterCallback("name_change", NamaChangeAction);
+            RegisterCallback("name_change", NameChangeAction);
             RegisterCallback("myJobs", myJobsAction);
 
             RegisterCallback("hidephone_change", HidePhoneAction);
@@ -78,7 +78,7 @@ namespace com.dallato.app.Pages.Projects
             RegisterCallback("isAdmin_change", IsAdminAction);
         }
 
-        public Action<string> NamaChangeAction {
+        public Action<string> NameChangeAction {
             get {
                 return new Action<string>((data) =>
                 {
@@ -99,7 +99,7 @@ namespace com.dallato.app.Pages.Projects
                     // Passing temporaryJobs lets the jobs page start from the unsaved selection
                     // rather than the stored ids.
                     var view = new ProjectMemberJobsExtentions(_projectMember.id,temporaryJobs);
-                    view.OnFinishSelectJobs += SelectJos;
+                    view.OnFinishSelectJobs += SelectJobs;
                     AppHelper.PushPage(view.Page, true);
                 }
                 );
@@ -149,7 +149,7 @@ namespace com.dallato.app.Pages.Projects
         }
 
 
-        void SelectJos(object sender, EventArgs e)
+        void SelectJobs(object sender, EventArgs e)
         {
             try {
 

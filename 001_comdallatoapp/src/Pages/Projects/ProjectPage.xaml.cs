@@ -317,7 +317,7 @@ namespace com.dallato.app.Pages.Projects
             {
                 // If there is no current project, a default is chosen for the current user and the
                 // lookup is repeated.
-                ProjectService.Instance.GetDefualtProject(UserService.Instance.CurrentUserId);
+                ProjectService.Instance.GetDefaultProject(UserService.Instance.CurrentUserId);
                 project = ProjectService.Instance.GetCurrentProjectInfo();
             }
 

@@ -180,7 +180,7 @@ namespace com.dallato.app.Pages.Sys
 			// preselected users with their project id.
 			Reload ();
 			var projectId = args.projectInfo == null ? 0 : args.projectInfo.id;
-			CallbackFunction ("load_project", ProjectService.Instance.GetMyPorjectsViewModel(projectId) );
+			CallbackFunction ("load_project", ProjectService.Instance.GetMyProjectsViewModel(projectId) );
 
 			CallbackFunction ("selectuser_callback",  new{selectUsers = this.selectUsers, projectId = projectId});
             
