@@ -169,12 +169,12 @@ namespace com.dallato.app
         private void OnRightSwipe(object sender, EventArgs e)
         {
             _rightSwipeCount++;
-            var time = 5;
+            var swipesNeeded = 5;
             if(ConfigService.Instance.IsDebugMode) {
-                time = 1;
+                swipesNeeded = 1;
             }
 
-            if (_rightSwipeCount >= time)
+            if (_rightSwipeCount >= swipesNeeded)
             {
                 _rightSwipeCount = 0;
                 if(OnEnterSystemDebugMode!=null){
@@ -206,12 +206,12 @@ namespace com.dallato.app
         private void OnLeftSwipe(object sender, EventArgs e)
         {
             _leftSwipeCount++;
-            var time = 5;
+            var swipesNeeded = 5;
             if (ConfigService.Instance.IsDebugMode) {
-                time = 1;
+                swipesNeeded = 1;
             }
 
-            if (_leftSwipeCount >=time)
+            if (_leftSwipeCount >= swipesNeeded)
             {
                 _leftSwipeCount = 0;
                 if(OnEnterPageDebugMode!=null){

@@ -52,8 +52,8 @@ namespace com.dallato.app.Pages
 
 			// A status bar height change forces a new layout pass so LayoutChildren recomputes the
 			// container height.
-			MessagingCenter.Subscribe<object,int>(this,"statusbarchanged",((t, Height) => {
-				statusbarHeight = Height;
+			MessagingCenter.Subscribe<object,int>(this,"statusbarchanged",((t, height) => {
+				statusbarHeight = height;
 				ForceLayout();
 			}));
 

@@ -94,11 +94,11 @@ namespace com.dallato.app.Service
         /// <summary>
         /// 尝试登录
         /// </summary>
-        /// <param name="PhoneNum"></param>
+        /// <param name="phoneNum"></param>
         /// <param name="password"></param>
         /// <param name="unionId"></param>
         /// <returns>访问令牌数据</returns>
-        public async Task<com.dallato.app.Model.AccessTokenData> Login(long PhoneNum, string password, string unionId)
+        public async Task<com.dallato.app.Model.AccessTokenData> Login(long phoneNum, string password, string unionId)
         {
             UserDialogs.Instance.ShowLoading("登录中...");
 
@@ -111,7 +111,7 @@ namespace com.dallato.app.Service
                 {
 
                     UnionId = unionId,
-                    PhoneNum = PhoneNum,
+                    PhoneNum = phoneNum,
                     PasswordMd5 = cryptography.Md532(password)
                 });
 
@@ -673,11 +673,11 @@ namespace com.dallato.app.Service
         /// <summary>
         /// 用户删除工作经历
         /// </summary>
-        /// <param name="JobId"></param>
+        /// <param name="jobId"></param>
         /// <returns></returns>
-        public async Task<com.dallato.app.Model.DallatoResult<long>> DeleteUserJobs(long JobId)
+        public async Task<com.dallato.app.Model.DallatoResult<long>> DeleteUserJobs(long jobId)
 		{
-            var rs = await this.DeleteUserJobs_Server(JobId);
+            var rs = await this.DeleteUserJobs_Server(jobId);
 
 			if (rs.statusCode == Model.StatusCode.CODE_成功) {
 				await UpdateUserInfo (rs.data);

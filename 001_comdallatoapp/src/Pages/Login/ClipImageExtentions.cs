@@ -94,19 +94,19 @@ namespace com.dallato.app.Pages.Login
 					{
 						try
 						{
-							var bitArray = Convert.FromBase64String(dataSplit[1]);
+							var imageBytes = Convert.FromBase64String(dataSplit[1]);
 							
 
 							// The cropped image is always written to the same file name, so each
 							// crop replaces the previous one.
-							IFile _file = await FileService.CreateOtherFile("icon.jpeg");
-							Logger.Debug(_file.Path);
-							using (var _stream = await _file.OpenAsync(FileAccess.ReadAndWrite))
+							IFile file = await FileService.CreateOtherFile("icon.jpeg");
+							Logger.Debug(file.Path);
+							using (var stream = await file.OpenAsync(FileAccess.ReadAndWrite))
 							{
-								Logger.Debug(bitArray.Length + "");
-								_stream.Write(bitArray, 0, bitArray.Length);
+								Logger.Debug(imageBytes.Length + "");
+								stream.Write(imageBytes, 0, imageBytes.Length);
 							}
-							ClipLocalFilename = _file.Path;
+							ClipLocalFilename = file.Path;
 
 							// Subscribers are told before the page is popped so they can read
 							// ClipLocalFilename.

@@ -257,8 +257,8 @@ namespace com.dallato.app.Pages.Login
 					{
 						// The check code request expects the phone number as a long; parse
 						// failures and server errors are shown as a toast.
-						long c = long.Parse(data);
-						var result =  await UserService.Instance.SendCheckCode_Server(c);
+						long phoneNum = long.Parse(data);
+						var result =  await UserService.Instance.SendCheckCode_Server(phoneNum);
 						Logger.Debug(result.statusCode);
 						if (result.statusCode != StatusCode.CODE_成功)
 							UserDialogs.Instance.WarnToast("错误", result.statusMessage);
@@ -376,7 +376,7 @@ namespace com.dallato.app.Pages.Login
                     UserDialogs.Instance.ShowLoading("正在提交");
                     try
                     {
-                        var reg = Deserialize<RegistUpdateUserInfo>(data);
+                        var info = Deserialize<RegistUpdateUserInfo>(data);
                         Logger.Debug(_token.ToString());
                         Logger.Debug(_token.UserId);
                         var user = await UserService.Instance.GetUserIntro(_token.UserId);
@@ -411,16 +411,16 @@ namespace com.dallato.app.Pages.Login
                             await Page.DisplayAlert("提示", "请上传头像", "确认");
 							return;
                         }
-                        if (string.IsNullOrEmpty(reg.name))
+                        if (string.IsNullOrEmpty(info.name))
                         {
                             UserDialogs.Instance.HideLoading();
                             await Page.DisplayAlert("提示", "请填写姓名", "确认");
 							return;
                         }
 
-                        Logger.Debug(reg.sex);
+                        Logger.Debug(info.sex);
 
-                        if (string.IsNullOrEmpty(reg.sex))
+                        if (string.IsNullOrEmpty(info.sex))
                         {
                             UserDialogs.Instance.HideLoading();
 							await Page.DisplayAlert("提示", "请选择性别", "确认");
@@ -429,9 +429,9 @@ namespace com.dallato.app.Pages.Login
 						
                         // Sex arrives from the page as a numeric string; a non-numeric value
                         // throws and is reported by the catch.
-                        user.sex = byte.Parse(reg.sex);
+                        user.sex = byte.Parse(info.sex);
 
-                        user.name = reg.name;
+                        user.name = info.name;
 
                         var result = await UserService.Instance.PutUserInfo(user);
 
@@ -614,9 +614,9 @@ namespace com.dallato.app.Pages.Login
                                         
                                         // The cropped file is sent back to the page as a JPEG data
                                         // URI for preview.
-                                        byte[] myByteArray = new byte[_imgStream.Length];
-                                        _imgStream.Read(myByteArray, 0, myByteArray.Length);
-                                        string base64String = Convert.ToBase64String(myByteArray);
+                                        byte[] imageBytes = new byte[_imgStream.Length];
+                                        _imgStream.Read(imageBytes, 0, imageBytes.Length);
+                                        string base64String = Convert.ToBase64String(imageBytes);
                                         base64String = "data:image/jpeg;base64," + base64String;
                                         DallatoResultObject result = new DallatoResultObject();
                                         result.statusCode = StatusCode.CODE_成功;

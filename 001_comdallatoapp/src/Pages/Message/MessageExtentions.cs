@@ -22,15 +22,15 @@ namespace com.dallato.app.Pages.Message
 {
     /// <summary>
     /// Code-behind for SendNotice.html that keeps a NoticeSendModel in step with the page's
-    /// callbacks and sends it from the title bar's right button. iconIds holds the uploaded
+    /// callbacks and sends it from the title bar's right button. attachmentIds holds the uploaded
     /// attachment ids, and it becomes the model's attachment list only at send time.
     /// </summary>
     public class MessageExtentions : HybridPageExtention
     {
         private TitleBar _titleBar;
-        private string _iconFile;
+        private string _imageFile;
         private NoticeSendModel _sendModel;
-        List<long> iconIds;
+        List<long> attachmentIds;
         private ProjectMember pm;
         public MessageExtentions(long userId=0)
             : base(HybridPageExtention.CreateTitleBar("", "取消", "发送"))
@@ -38,7 +38,7 @@ namespace com.dallato.app.Pages.Message
 
                         try
             {
-                iconIds = new List<long>();
+                attachmentIds = new List<long>();
                 _sendModel = new NoticeSendModel();
                 _sendModel.manual_confirmation = true;
                 _sendModel.users = new List<SendNoticeUser>();
@@ -89,10 +89,10 @@ namespace com.dallato.app.Pages.Message
                             {
                                 IsSubmiting = true;
                                 UserDialogs.Instance.ShowLoading("发送中...");
-                                // AttarchmentChangeAction replaces iconIds with a new list rather
+                                // AttachmentChangeAction replaces attachmentIds with a new list rather
                                 // than editing it. The model's list is therefore reassigned here
                                 // so that it reflects deletions made after construction.
-                                _sendModel.attachments = iconIds;
+                                _sendModel.attachments = attachmentIds;
                                 Logger.Debug(_sendModel.users.Count.ToString());
                                 Logger.Debug(_sendModel.content);
                                 if (_sendModel.users.Count <= 0)
@@ -168,7 +168,7 @@ namespace com.dallato.app.Pages.Message
             RegisterCallback("noticetype_change", NoticeTypeAction);
             RegisterCallback("content_change", ContentChangeAction);
             RegisterCallback("project_change", ProjectChangeAction);
-            RegisterCallback("attarchment_change", AttarchmentChangeAction);
+            RegisterCallback("attarchment_change", AttachmentChangeAction);
             RegisterCallback("manual_confirm_change", ManualConfirmAction);
             RegisterCallback("image_show", ImageShowAction);
 
@@ -177,7 +177,7 @@ namespace com.dallato.app.Pages.Message
 
 
 
-        public Action<string> AttarchmentChangeAction
+        public Action<string> AttachmentChangeAction
         {
             get
             {
@@ -194,12 +194,12 @@ namespace com.dallato.app.Pages.Message
                         if(result)
                         {
                             IsDirty = true;
-                            Logger.Debug(iconIds.Count.ToString());
+                            Logger.Debug(attachmentIds.Count.ToString());
                             // Removes every entry equal to the id. If data is not a number,
                             // long.Parse throws, and the catch reports an empty id so the page
                             // keeps the attachment.
-                            iconIds = iconIds.Where(s => s != long.Parse(data)).ToList();
-                            Logger.Debug(iconIds.Count.ToString());
+                            attachmentIds = attachmentIds.Where(s => s != long.Parse(data)).ToList();
+                            Logger.Debug(attachmentIds.Count.ToString());
                             CallbackFunction("attarchmentchange_callback", data);
                         }
                         else
@@ -321,7 +321,7 @@ namespace com.dallato.app.Pages.Message
                         // The current recipients and project are handed over so the selector can
                         // open with them preselected.
                         var page=new SelectUserExtentions(_sendModel.users,_sendModel.projectId);
-                        page.OnSelectUserFinish += Pie_OnSelectUserFinish;
+                        page.OnSelectUserFinish += SelectUser_OnSelectUserFinish;
 
                         AppHelper.PushPage(page.Page, true);
                     };
@@ -329,20 +329,20 @@ namespace com.dallato.app.Pages.Message
             }
         }
 
-        void Pie_OnSelectUserFinish(object sender, EventArgs e)
+        void SelectUser_OnSelectUserFinish(object sender, EventArgs e)
         {
             try{
                 IsDirty=true;
                 // Any failure in reading the selection is swallowed, which leaves the earlier
                 // recipients and project unchanged.
                 var users=(e as SelectUserExtentions.SelectUserEventArgs).SelectedUsers;
-                var pm=(e as SelectUserExtentions.SelectUserEventArgs).projectInfo;
+                var project=(e as SelectUserExtentions.SelectUserEventArgs).projectInfo;
 
                 // Picking users can switch the project, so the model's project and the title
                 // follow the selector's project.
-                _sendModel.projectId=pm.id;
+                _sendModel.projectId=project.id;
 
-                _titleBar.Title=pm.name;
+                _titleBar.Title=project.name;
                 _sendModel.users =
                                     this.serializer.Deserialize<List<SendNoticeUser>>(users);
                                 CallbackFunction("selectuser_callback", _sendModel.users);
@@ -357,13 +357,13 @@ namespace com.dallato.app.Pages.Message
                 return (data) =>
                 {
                     // Shows the stored time only for a scheduled notice. Otherwise it shows the
-                    // same "send now" text that Udp_OnSendTime checks for.
+                    // same "send now" text that SendRetime_OnSendTimeFinish checks for.
                     var initdata = _sendModel.sendTime.ToString();
                     if (_sendModel.isSendNow)
                         initdata = "立即发送";
 
                     var page=new SendRetimePage  (initdata);
-                    page.OnSendTimeFinish += Udp_OnSendTime;
+                    page.OnSendTimeFinish += SendRetime_OnSendTimeFinish;
 
                     AppHelper.PushPage(page, true);
                 };
@@ -372,7 +372,7 @@ namespace com.dallato.app.Pages.Message
         }
 
 
-        void Udp_OnSendTime(object sender, EventArgs e)
+        void SendRetime_OnSendTimeFinish(object sender, EventArgs e)
         {
             IsDirty = true;
             var date = (e as SendRetimePage.SendTimeEventArges).sendTime;
@@ -401,11 +401,11 @@ namespace com.dallato.app.Pages.Message
             {
                 return async (data) =>
                 {
-                    Logger.Debug(iconIds.Count.ToString());
+                    Logger.Debug(attachmentIds.Count.ToString());
                                 // Checks the limit of 9 before opening the picker, so no photo is
                                 // taken or uploaded once the limit is reached. Each successful
                                 // upload adds exactly one id.
-                                if(iconIds.Count>=9)
+                                if(attachmentIds.Count>=9)
                                 {
                                     await Page.DisplayAlert("提示", "图片最多能上传9张", "确定");
                                     return;
@@ -452,29 +452,29 @@ namespace com.dallato.app.Pages.Message
                                         var file =
                                             await
                                                 FileSystem.Current.GetFileFromPathAsync (media.Path);
-                                        _iconFile = file.Path;
+                                        _imageFile = file.Path;
 
-                                        if (_iconFile != null)
+                                        if (_imageFile != null)
                                         {
 
                                             // The picker already limits the image to 400 pixels.
                                             // This step still resizes to 400x400 so that only the
                                             // resized bytes are uploaded, not the original file.
-                                            var imageData = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, 400, 400);
-                                            var iconUploadResult =
+                                            var imageData = await DependencyService.Get<IImageResizer>().ResizeImage(_imageFile, 400, 400);
+                                            var attachment =
                                                 await
                                                     MediaFileService.Instance.Upload("icon.jpg", imageData, 7, null);
                                             // The page receives the new attachment id so it can
                                             // display the image and later pass that id back for
                                             // deletion or preview.
                                             var result = new DallatoResultObject();
-                                            result.data = new { id = iconUploadResult.Id };
+                                            result.data = new { id = attachment.Id };
                                             result.statusCode = StatusCode.CODE_成功;
                                             // The id is recorded only after a successful upload. A
                                             // failed upload throws into the catch, which logs it
-                                            // and shows a toast, so iconIds and the page stay
+                                            // and shows a toast, so attachmentIds and the page stay
                                             // consistent.
-                                            iconIds.Add(iconUploadResult.Id);
+                                            attachmentIds.Add(attachment.Id);
                                             IsDirty = true;
                                             CallbackFunction("enclosure_callback", result);
                                         }

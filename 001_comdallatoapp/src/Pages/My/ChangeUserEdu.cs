@@ -23,8 +23,8 @@ namespace com.dallato.app.Pages.My
         public ChangeUserEdu(long userId, long eduId = 0)
             : base(CreateTitleBar("", "返回", "保存"))
         {
-            var c = Page as HybridPage.HybridPage;
-            _titleBar = c.TitleView as TitleBar;
+            var container = Page as HybridPage.HybridPage;
+            _titleBar = container.TitleView as TitleBar;
             _titleBar.Title = "新增教育经历";
             userEdu = new user_edu();
             // Year 1900 marks a date that has not been chosen yet. The save check rejects any

@@ -12,28 +12,27 @@ using com.dallato.app.Pages.HybridPage;
 namespace com.dallato.app.Pages.My
 {
     /// <summary>
-    /// Adds or edits one production work entry. The parameter named eduId is this entry's id; 0
-    /// means add.
+    /// Adds or edits one production work entry. jobsId is this entry's id; 0 means add.
     /// </summary>
     public class ChangeUserJobs : HybridPageExtention
     {
         private user_jobs userJobs;
         private TitleBar _titleBar;
 
-        public ChangeUserJobs(long userId, long eduId = 0)
+        public ChangeUserJobs(long userId, long jobsId = 0)
             : base(CreateTitleBar("编辑项目经历", "返回", "保存"))
         {
-            var c = Page as HybridPage.HybridPage;
-            _titleBar = c.TitleView as TitleBar;
+            var container = Page as HybridPage.HybridPage;
+            _titleBar = container.TitleView as TitleBar;
             _titleBar.Title = "新增项目经历";
             userJobs = new user_jobs();
             userJobs.user_id = userId;
             // Year 1900 marks an unset date. Saving is refused until both dates are changed.
             userJobs.startTime = DateTime.Parse("1900-1");
             userJobs.endTime = DateTime.Parse("1900-1");
-            if (eduId > 0)
+            if (jobsId > 0)
             {
-                userJobs.id = eduId;
+                userJobs.id = jobsId;
                 _titleBar.Title = "编辑项目经历";
             }
 

@@ -58,8 +58,8 @@ namespace com.dallato.app.Pages.My
 			{
 				exittitle = "进入正式环境";
 			}
-			var id = await Page.DisplayActionSheet ("开发模式", "取消", null,exittitle,"数据库查询器","文件列表","文件查看器","初始化数据","初始化H5缓存","系统变量","关闭调试模式");
-			switch (id) {
+			var selection = await Page.DisplayActionSheet ("开发模式", "取消", null,exittitle,"数据库查询器","文件列表","文件查看器","初始化数据","初始化H5缓存","系统变量","关闭调试模式");
+			switch (selection) {
 			case "进入正式环境":
 				{
 					// The new config only takes effect after the app restarts, as the alert says.
@@ -108,10 +108,10 @@ namespace com.dallato.app.Pages.My
 					try{
 					
 					UserDialogs.Instance.ShowLoading();
-						var resobj1 = await ProjectService.Instance.Init ();
-					if(resobj1.statusCode!=StatusCode.CODE_成功)
+						var projectResult = await ProjectService.Instance.Init ();
+					if(projectResult.statusCode!=StatusCode.CODE_成功)
 					{
-						UserDialogs.Instance.WarnToast("项目信息初始化失败",resobj1.statusMessage,3000);
+						UserDialogs.Instance.WarnToast("项目信息初始化失败",projectResult.statusMessage,3000);
 						break;
 					
 					}
@@ -120,8 +120,8 @@ namespace com.dallato.app.Pages.My
 					ProjectService.Instance.CurrentProjectId =0;
 					await NoticeService.Instance.Init();
 					
-					var resobj2 =await SysDictService.Instance.Init ();
-					if(resobj2==false)
+					var dictResult =await SysDictService.Instance.Init ();
+					if(dictResult==false)
 					{
 						UserDialogs.Instance.WarnToast("系统信息初始化失败",null,3000);
 						// Any break inside the try still runs the finally block, so the loading

@@ -43,10 +43,10 @@ namespace com.dallato.app.Pages.My
                 {
                     // Uses the intro fetched by the last LoadData, so this throws if tapped before
                     // the first load finishes; the limit counts entries in info.user_jobs.
-                    var edu_experiences=Deserialize<List<com.dallato.app.Model.Po.user_edu>>(info.user_jobs);
+                    var jobs=Deserialize<List<com.dallato.app.Model.Po.user_jobs>>(info.user_jobs);
                     // At 20 or more entries nothing is pushed; a null list (no history yet) is
                     // allowed through.
-                    if (edu_experiences!=null && edu_experiences.Count >= 20)
+                    if (jobs!=null && jobs.Count >= 20)
                     {
                         await Page.DisplayAlert("提示", "项目经历最多只能添加20条", "确定");
                         return;

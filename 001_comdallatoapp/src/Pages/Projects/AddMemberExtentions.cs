@@ -20,7 +20,7 @@ namespace com.dallato.app.Pages.Projects
 
 		ProjectMember _projectMember;
 		string phoneNum;
-		List<ProjectJob> _selectedUsers = new List<ProjectJob> ();
+		List<ProjectJob> _selectedJobs = new List<ProjectJob> ();
 
 		/// <summary>
 		/// Invites a single member to projectId by name, phone and one or more positions.
@@ -49,7 +49,7 @@ namespace com.dallato.app.Pages.Projects
 							// Accepts an optional +86 or 86 prefix, an optional 0, then an
 							// 11-digit mobile number starting 13, 14, 15, 17 or 18, e.g.
 							// +8613812345678.
-							string phone = "^((\\+)?86|((\\+)?86)?)0?1[34578]\\d{9}$";
+							string phonePattern = "^((\\+)?86|((\\+)?86)?)0?1[34578]\\d{9}$";
 							// Each failed check must hide the loading dialog before alerting, or
 							// it stays on screen.
 							if (String.IsNullOrEmpty(member.memberName))
@@ -68,7 +68,7 @@ namespace com.dallato.app.Pages.Projects
 								}
 								else
 								{
-									bool isMatch = Regex.IsMatch(phoneNum, phone);
+									bool isMatch = Regex.IsMatch(phoneNum, phonePattern);
 									if (isMatch == false)
 									{
 										UserDialogs.Instance.HideLoading();
@@ -77,36 +77,36 @@ namespace com.dallato.app.Pages.Projects
 									}
 								}
 							}
-							if (_selectedUsers.Count <= 0)
+							if (_selectedJobs.Count <= 0)
 							{
 								UserDialogs.Instance.HideLoading();
 								await Page.DisplayAlert ( "提示", "您没有选定组别或职位", "确认" );
 								return;
 							}
-							string str = "";
+							string jobIds = "";
 							string title = "";
 							// Builds comma-joined lists in matching order, e.g. ids 3 and 7 give
 							// "3,7" and titles "A,B"; the last item gets no trailing comma.
-							for (int i = 0; i < _selectedUsers.Count; i++)
+							for (int i = 0; i < _selectedJobs.Count; i++)
 							{
-								if (_selectedUsers.Count == 1)
+								if (_selectedJobs.Count == 1)
 								{
-									str = str + _selectedUsers[i].JobId;
-									title = title + _selectedUsers[i].JobTitle;
+									jobIds = jobIds + _selectedJobs[i].JobId;
+									title = title + _selectedJobs[i].JobTitle;
 								}
-								else if (i == _selectedUsers.Count - 1)
+								else if (i == _selectedJobs.Count - 1)
 								{
-									str = str + _selectedUsers[i].JobId;
-									title = title + _selectedUsers[i].JobTitle;
+									jobIds = jobIds + _selectedJobs[i].JobId;
+									title = title + _selectedJobs[i].JobTitle;
 								}
 								else
 								{
-									str = str + _selectedUsers[i].JobId + ",";
-									title = title + _selectedUsers[i].JobTitle + ",";
+									jobIds = jobIds + _selectedJobs[i].JobId + ",";
+									title = title + _selectedJobs[i].JobTitle + ",";
 								}
 							}
 							Logger.Debug(title);
-							member.jobIds = str;
+							member.jobIds = jobIds;
 							member.job_custom_titles = title;
 							// The regex allows a prefix ("+86", "86" or "0") before the 11-digit
 							// number, which is its last 11 characters.
@@ -183,7 +183,7 @@ namespace com.dallato.app.Pages.Projects
 				return ( data ) =>
 				{
 					IsDirty = true;
-					_selectedUsers = Deserialize<List<ProjectJob>> ( data );
+					_selectedJobs = Deserialize<List<ProjectJob>> ( data );
 				};
 			}
 		}
@@ -198,7 +198,7 @@ namespace com.dallato.app.Pages.Projects
 			var jobs = SysDictService.Instance.GetPositions();
 			// This local list shadows the field, so the field chosen by the user is not reset on
 			// reload.
-			List<ProjectJob> _selectedUsers = new List<ProjectJob>();
+			List<ProjectJob> _selectedJobs = new List<ProjectJob>();
 			var lstTags = _projectMember.GetJobTags();
 			var lstIds = _projectMember.GetJobIds();
 			for (int i = 0; i < lstIds.Count; i++)
@@ -209,9 +209,9 @@ namespace com.dallato.app.Pages.Projects
 					JobId = jid,
 					JobTitle = lstTags.Count > i ? lstTags[i] : ""
 				};
-				_selectedUsers.Add(_projectjob);
+				_selectedJobs.Add(_projectjob);
 			}
-			var model = new { selectedID = _selectedUsers, 
+			var model = new { selectedID = _selectedJobs, 
 				userData = jobs.OrderBy ( p => p.custom_id ).Select ( p => new { Key = p.id, Value = p.code_name } ).ToList () };
 			CallbackFunction ( "loaddata", model);
 		}

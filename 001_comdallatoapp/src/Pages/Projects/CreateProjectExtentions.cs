@@ -149,7 +149,7 @@ namespace com.dallato.app.Pages.Projects
         public override void RegisterExtentions()
         {
             RegisterCallback("projectPhoto_project", ProjectPhotoAction);
-            RegisterCallback("myJobs", myJobsAction);
+            RegisterCallback("myJobs", MyJobsAction);
             RegisterCallback("name_change_project", NameChangeAction);
             RegisterCallback("descscription_change_project", DescscriptionChangeAction);
         }
@@ -290,7 +290,7 @@ namespace com.dallato.app.Pages.Projects
         /// Opens the job picker seeded with the last selection, so reopening it shows the earlier
         /// choices.
         /// </summary>
-        public Action<string> myJobsAction
+        public Action<string> MyJobsAction
         {
             get
             {
@@ -317,12 +317,12 @@ namespace com.dallato.app.Pages.Projects
             {
                 var jobIdStr = "";
                 var customTitleStr = "";
-                var jobid = (e as ProjectMemberJobsExtentions.SelectJobEventArgs).Jobs;
-                // Kept so the next myJobsAction call can reopen the picker with this selection.
-                temporaryJobs = jobid;
-                foreach (var job in jobid)
+                var jobs = (e as ProjectMemberJobsExtentions.SelectJobEventArgs).Jobs;
+                // Kept so the next MyJobsAction call can reopen the picker with this selection.
+                temporaryJobs = jobs;
+                foreach (var job in jobs)
                 {
-                    if (jobid.Count == 1)
+                    if (jobs.Count == 1)
                     {
                         jobIdStr += job.JobId;
                         customTitleStr += job.JobTitle;
@@ -337,7 +337,7 @@ namespace com.dallato.app.Pages.Projects
                 _createProject.projectMember.job_ids = jobIdStr;
                 _createProject.projectMember.job_custom_titles = customTitleStr;
                 this.IsDirty = true;
-                this.CallbackFunction("selectJobs_callback", jobid);
+                this.CallbackFunction("selectJobs_callback", jobs);
 
             }
             catch

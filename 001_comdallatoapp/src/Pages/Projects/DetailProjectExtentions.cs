@@ -37,8 +37,8 @@ namespace com.dallato.app.Pages.Projects
                 // DoLoadFinished pushes data to the web page.
                 ShowLoading = true;
 
-                var c = Page as HybridPage.HybridPage;
-                _titleBar = c.TitleView as TitleBar;
+                var container = Page as HybridPage.HybridPage;
+                _titleBar = container.TitleView as TitleBar;
                 _titleBar.RightIcon = AweIcon.二维码;
                 // The QR icon in the title bar opens the join-code page for the same projectId
                 // that was passed to this constructor.

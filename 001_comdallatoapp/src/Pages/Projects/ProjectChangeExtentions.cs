@@ -52,7 +52,7 @@ namespace com.dallato.app.Pages.Projects
 			RegisterCallback("apply_project", ApplyAction);
 			RegisterCallback("create_project", CreateAction);
 			RegisterCallback("manage_project", ManageAction);
-            RegisterCallback("detail_project", detailProject);
+            RegisterCallback("detail_project", DetailProjectAction);
 		}
 
 		protected override string HtmlPageFilename
@@ -145,7 +145,7 @@ namespace com.dallato.app.Pages.Projects
 					);
 			}
 		}
-        public Action<string> detailProject
+        public Action<string> DetailProjectAction
         {
             get
             {

@@ -211,9 +211,9 @@ namespace com.dallato.app.Pages.Projects
 							if ( file != null )
 							{
 
-								var result = await FileSystem.Current.GetFileFromPathAsync ( file.Path );
+								var localImageFile = await FileSystem.Current.GetFileFromPathAsync ( file.Path );
 
-								var cie = new com.dallato.app.Pages.Login.ClipImageExtentions ( result );
+								var cie = new com.dallato.app.Pages.Login.ClipImageExtentions ( localImageFile );
 								// Runs after the user crops; the cropped file is resized to
 								// 400x400, uploaded, and its media id becomes the project icon.
 								cie.OnClipFinish += async( object r, EventArgs e ) =>

@@ -71,7 +71,7 @@ namespace com.dallato.app.Pages.Projects
         public override void RegisterExtentions()
         {
             RegisterCallback("name_change", NameChangeAction);
-            RegisterCallback("myJobs", myJobsAction);
+            RegisterCallback("myJobs", MyJobsAction);
 
             RegisterCallback("hidephone_change", HidePhoneAction);
             RegisterCallback("isManager_change", IsManagerAction);
@@ -92,7 +92,7 @@ namespace com.dallato.app.Pages.Projects
             }
         }
 
-        public Action<string> myJobsAction {
+        public Action<string> MyJobsAction {
             get {
                 return new Action<string>((data) =>
                 {

@@ -48,7 +48,7 @@ namespace com.dallato.app.Pages.Projects
         public override void RegisterExtentions()
         {
 			RegisterCallback("manage_user", ManageUserAction);
-			RegisterCallback("memberAdmini", memberAdminiAction);	
+			RegisterCallback("memberAdmini", MemberAdminAction);	
 			RegisterCallback("person_info", PersonViewAction);
         }
 
@@ -130,7 +130,7 @@ namespace com.dallato.app.Pages.Projects
 			}
 		}
 
-		public Action<string> memberAdminiAction
+		public Action<string> MemberAdminAction
 		{
 			get
 			{

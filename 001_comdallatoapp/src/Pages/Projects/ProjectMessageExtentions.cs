@@ -307,10 +307,10 @@ namespace com.dallato.app.Pages.Projects
                     try
                     {
                         var messageId = long.Parse(data);
-                        var p = ProjectMessageService.Instance.GetMessage(messageId);
-                        if(p != null)
+                        var message = ProjectMessageService.Instance.GetMessage(messageId);
+                        if(message != null)
                         {
-                            ProjectMessageService.Instance.MessageViewed(p);
+                            ProjectMessageService.Instance.MessageViewed(message);
                         }
                     }
                     catch
@@ -483,7 +483,7 @@ namespace com.dallato.app.Pages.Projects
             // Resets paging so the page is replaced with the newest 20.
             _lastMessageId = 0;
             var messages = ProjectMessageService.Instance.GetMessages(project.id, 20, _lastMessageId);
-            List<ProjectMessage> me = new List<ProjectMessage>();
+            List<ProjectMessage> loadedMessages = new List<ProjectMessage>();
             foreach (var message in messages)
             {
                 var notice = serializer.Deserialize<NoticeInfo>(message.body);
@@ -502,17 +502,17 @@ namespace com.dallato.app.Pages.Projects
                     message.body = serializer.Serialize(notice);
                 }
                 // Messages whose user list could not be fetched keep their stored counts.
-                me.Add(message);
+                loadedMessages.Add(message);
             }
             try
             {
-                if (me != null && me.Count > 0)
+                if (loadedMessages != null && loadedMessages.Count > 0)
                 {
-                    // With me empty the cursor stays 0, so the next "more" fetches the first page
+                    // With nothing loaded the cursor stays 0, so the next "more" fetches the first page
                     // again.
-                    _lastMessageId = me.Last().id;
+                    _lastMessageId = loadedMessages.Last().id;
                 }
-                CallbackFunction("loaddata", me, false);
+                CallbackFunction("loaddata", loadedMessages, false);
             }
             catch(Exception ex)
             {

@@ -35,7 +35,7 @@ namespace com.dallato.app.Pages.Projects
 		{
 			RegisterCallback ("person_info", ShowPersonAction);
 			RegisterCallback ("call_user", CallPersonAction);
-			RegisterCallback ("memberAdmini", memberAdminiAction);
+			RegisterCallback ("memberAdmini", MemberAdminAction);
 		}
 
 		protected override string HtmlPageFilename { get { return "ProjectMember.html"; } }
@@ -94,7 +94,7 @@ namespace com.dallato.app.Pages.Projects
 		}
 
 
-        public Action<string> memberAdminiAction
+        public Action<string> MemberAdminAction
         {
             get
             {

@@ -159,12 +159,12 @@ namespace com.dallato.app.Pages.Sys
 					Logger.Debug (args.SelectedUsers);
 					IsDirty = true;
 					try {
-						var a = Deserialize<List<SendNoticeUser>> (data);
-						if (a.Count == 0) {
+						var users = Deserialize<List<SendNoticeUser>> (data);
+						if (users.Count == 0) {
 							args.SelectedUsers = null;
 							_lbConfirm.Text = "确认";
 						} else {
-							_lbConfirm.Text = "确认(" + a.Count + ")";
+							_lbConfirm.Text = "确认(" + users.Count + ")";
 						}
 					} catch {
 						_lbConfirm.Text = "确认";

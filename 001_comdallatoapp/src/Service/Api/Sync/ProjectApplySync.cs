@@ -23,17 +23,17 @@ namespace com.dallato.app.Service.Api.Sync
                 case SyncLogSubCategoryType.项目加入申请新增:
                     // If storing the join request fails, that result is returned and no message is
                     // created.
-                    var newMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
-                    if (newMessageResult.statusCode != StatusCode.CODE_成功)
-                        return newMessageResult;
-                    return await ProjectMessageService.Instance.JoinRequest_New(syncLogId, newMessageResult.data, logCreateTime);
+                    var newRequestResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
+                    if (newRequestResult.statusCode != StatusCode.CODE_成功)
+                        return newRequestResult;
+                    return await ProjectMessageService.Instance.JoinRequest_New(syncLogId, newRequestResult.data, logCreateTime);
                 case SyncLogSubCategoryType.项目加入申请通过:
-                    var allowedMessageResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
-                    if (allowedMessageResult.statusCode != StatusCode.CODE_成功)
-                        return allowedMessageResult;
+                    var allowedRequestResult = await ProjectService.Instance.UpdateProjectJoinRequest(mainId, subId);
+                    if (allowedRequestResult.statusCode != StatusCode.CODE_成功)
+                        return allowedRequestResult;
                     //删除本地申请信息
                     await ProjectMessageService.Instance.ClearJoinRequest(mainId, subId);
-					return await ProjectMessageService.Instance.JoinRequest_Allowed(syncLogId, allowedMessageResult.data, logCreateTime);
+					return await ProjectMessageService.Instance.JoinRequest_Allowed(syncLogId, allowedRequestResult.data, logCreateTime);
             }
             return new DallatoResultObject()
             {
