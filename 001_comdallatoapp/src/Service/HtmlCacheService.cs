@@ -340,9 +340,7 @@ namespace com.dallato.app.Service
 				var filename = GetFilenameFromUrl (uri);
 
 				Logger.Debug (filename);
-				var file = await FileService.CreateHtmlFile (filename);
-
-				var localfile = file;
+				var localfile = await FileService.CreateHtmlFile (filename);
 
 				if (string.IsNullOrEmpty(content)) {
 					await Download (url, localfile);

@@ -132,8 +132,7 @@ namespace com.dallato.app.Service
         {
             try
             {
-                Int64 noticeUserId = 0;
-                noticeUserId = Int64.Parse(message.extra_data);
+                Int64 noticeUserId = Int64.Parse(message.extra_data);
                 var data = await NoticeConfirm_Server(noticeUserId);
                 return data;
             }

@@ -1198,7 +1198,7 @@ namespace com.dallato.app.Service
             {
                 // The new request is copied to the local database. Whatever that step returns, the
                 // caller gets the server's create result with the new id.
-                var updateResult = await this.UpdateProjectJoinRequest(joinRequest.projectId, createResult.data);
+                await this.UpdateProjectJoinRequest(joinRequest.projectId, createResult.data);
                 return createResult;
             }
             else

@@ -111,8 +111,7 @@ namespace com.dallato.app.Pages.Message
                             // The server copy is deleted by the notice's outer id, then the local
                             // copy by message id, only after the server succeeds.
                             var deleteResult = await NoticeService.Instance.DeleteNotice_Server(message.outer_id);
-                            var result2 = deleteResult;
-                            if (result2.statusCode == StatusCode.CODE_成功)
+                            if (deleteResult.statusCode == StatusCode.CODE_成功)
                             {
                                 ProjectMessageService.Instance.DeleteMessage(message.id);
 
@@ -122,7 +121,7 @@ namespace com.dallato.app.Pages.Message
                             }
                             else
                             {
-                                UserDialogs.Instance.WarnToast("错误", result2.statusMessage, 3000);
+                                UserDialogs.Instance.WarnToast("错误", deleteResult.statusMessage, 3000);
                             }
                         }
                     }
@@ -203,23 +202,22 @@ namespace com.dallato.app.Pages.Message
                     {
                         ReplyComment replyComment = serializer.Deserialize<ReplyComment>(data);
                         // Loads the comment being replied to; the reply goes to the same target.
-                        var temp = await CommentService.Instance.PutComment(replyComment.commentId);
-                        var reply = temp;
-                        temp = new CommentInfo();
-                        temp.outer_id = reply.outer_id;
-                        temp.from_userId = reply.from_userId;
+                        var reply = await CommentService.Instance.PutComment(replyComment.commentId);
+                        var newComment = new CommentInfo();
+                        newComment.outer_id = reply.outer_id;
+                        newComment.from_userId = reply.from_userId;
                         // The current user is stored in to_userid and the replied-to person in
                         // from_userId; if the original was itself a reply (to_userid > 0), that
                         // person is used.
-                        temp.to_userid = UserService.Instance.CurrentUserId;
+                        newComment.to_userid = UserService.Instance.CurrentUserId;
                         Logger.Debug(reply.to_userid);
                         if (reply.to_userid > 0)
                         {
-                            temp.from_userId = reply.to_userid;
+                            newComment.from_userId = reply.to_userid;
                         }
-                        temp.outer_type = (int)CommentType.Message;
-                        temp.content = replyComment.content;
-                        var result = await CommentService.Instance.NewComment_Server(temp);
+                        newComment.outer_type = (int)CommentType.Message;
+                        newComment.content = replyComment.content;
+                        var result = await CommentService.Instance.NewComment_Server(newComment);
                         if (result.statusCode == StatusCode.CODE_成功)
                         {
                             var comment = await CommentService.Instance.PutComment(result.data);
@@ -295,10 +293,9 @@ namespace com.dallato.app.Pages.Message
                 var noticeInfo = serializer.Deserialize<NoticeInfo>(message.body);
 
                 var result = await NoticeService.Instance.GetNoticeUsers_Server(noticeInfo.id);
-                var result2 = result;
-                if (result2.statusCode == StatusCode.CODE_成功)
+                if (result.statusCode == StatusCode.CODE_成功)
                 {
-                    var users = result2.data;
+                    var users = result.data;
                     // Splits recipients by the server's confirmed flag; the page labels these read and
                     // unread.
                     var readList = users.Where(t => t.confirmed).ToList();
@@ -307,7 +304,7 @@ namespace com.dallato.app.Pages.Message
                 }
                 else
                 {
-                    UserDialogs.Instance.WarnToast("错误", result2.statusMessage, 3000);
+                    UserDialogs.Instance.WarnToast("错误", result.statusMessage, 3000);
                 }
             }
             catch (Exception ex)

@@ -286,9 +286,6 @@ namespace com.dallato.app.Pages.My
 											ui.icon_id = ret.Id;
 											var reso = await Service.UserService.Instance.PutUserInfo (ui);
 											if (reso.statusCode == StatusCode.CODE_成功) {
-												var resobj = new DallatoResultString ();
-												resobj.data = ret.Id.ToString ();
-												resobj.statusCode = StatusCode.CODE_成功;
 												// The page receives the new icon id only after the
 												// profile save succeeds.
 												CallbackFunction ("editIcon_callback", ret.Id);												
@@ -400,7 +397,6 @@ namespace com.dallato.app.Pages.My
 						var res=await Service.UserService.Instance.PutUserInfo(userInfo);
 						if(res.statusCode==StatusCode.CODE_成功)
 						{
-							var resobj = new DallatoResultString();
 							// The page is sent the address as stored in userInfo, and only after
 							// the server accepts it.
 							CallbackFunction("editAdress_callback",userInfo.area_address);

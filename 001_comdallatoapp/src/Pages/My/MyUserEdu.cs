@@ -74,9 +74,8 @@ namespace com.dallato.app.Pages.My
 
 		public async void LoadData()
 		{
-			var ii = await  UserService.Instance.GetUserIntro(user_id);
-			info = ii;
-			var eduinfo = Deserialize<List<user_edu>>(ii.user_edu);
+			info = await  UserService.Instance.GetUserIntro(user_id);
+			var eduinfo = Deserialize<List<user_edu>>(info.user_edu);
 			CallbackFunction("loaddata",eduinfo);
 		}
 		public override void DoLoadFinished ()

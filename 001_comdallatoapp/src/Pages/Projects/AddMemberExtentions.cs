@@ -111,8 +111,7 @@ namespace com.dallato.app.Pages.Projects
 							// The regex allows a prefix ("+86", "86" or "0") before the 11-digit
 							// number, which is its last 11 characters.
 							member.phoneNumber = long.Parse(phoneNum.Substring(phoneNum.Length - 11));
-							var response = await ProjectService.Instance.InvitationMember_Server ( member );
-							var result = response ;
+							var result = await ProjectService.Instance.InvitationMember_Server ( member );
 							if ( result.statusCode == com.dallato.app.Model.StatusCode.CODE_成功 )
 							{
 								

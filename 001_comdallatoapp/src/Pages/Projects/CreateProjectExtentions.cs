@@ -35,8 +35,6 @@ namespace com.dallato.app.Pages.Projects
             : base(HybridPageExtention.CreateTitleBar("建立项目", "取消", "确定"))
         {
             _createProject = new CreateProjectModel();
-            _createProject.project = new CreateProjectModel().project;
-            _createProject.projectMember = new CreateProjectModel().projectMember;
             // Zero means no icon chosen; submit refuses while icon_id is still 0, and only a
             // sample pick or a finished upload replaces it.
             _createProject.project.icon_id = 0;

@@ -80,9 +80,7 @@ namespace com.dallato.app.Pages.Projects
 						// One phone number per selected member, in selection order; duplicates are
 						// passed through.
 						confCall.phone_nums = users.Select ( u => u.phoneNumber ).ToList ();
-						var task = await NoticeService.Instance.ConfCall_Server ( confCall );
-
-						var result = task ;
+						var result = await NoticeService.Instance.ConfCall_Server ( confCall );
 
 						Logger.Debug ( result.ToString () );
 						Logger.Debug ( result.data.ToString () );

@@ -22,7 +22,6 @@ namespace com.dallato.app.Pages.Projects
 			ShowLoading = false;
 			try
 			{
-				var pa = Page;
                 Page.Appearing += Page_Appearing;
 			}
 			catch

@@ -81,8 +81,7 @@ namespace com.dallato.app.Pages.Projects
                         DallatoResultLong result = await CommentService.Instance.NewComment_Server(comment);
                         if (result.statusCode == StatusCode.CODE_成功)
                         {
-                            var t = await CommentService.Instance.PutComment(result.data);
-                            CommentInfo commentModel = t;
+                            CommentInfo commentModel = await CommentService.Instance.PutComment(result.data);
                             CallbackFunction("messagecomment_callback", commentModel);
                         }
                     }
@@ -126,8 +125,7 @@ namespace com.dallato.app.Pages.Projects
                         DallatoResultLong result = await CommentService.Instance.NewComment_Server(comment);
                         if (result.statusCode == StatusCode.CODE_成功)
                         {
-                            var t = await CommentService.Instance.PutComment(result.data);
-                            CommentInfo commentModel = t;
+                            CommentInfo commentModel = await CommentService.Instance.PutComment(result.data);
                             CallbackFunction("replyComment_callback", commentModel);
                         }
                     }

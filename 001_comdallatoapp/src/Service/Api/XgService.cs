@@ -182,8 +182,7 @@ namespace com.dallato.app.Service.Api
                         break;
                     case ProjectMessageService.MessageType.项目通知确认:
                         //读取通知
-                        var moid = message.outer_id;
-						message = ProjectMessageService.Instance.GetMySendNoticeMessage(moid);
+						message = ProjectMessageService.Instance.GetMySendNoticeMessage(message.outer_id);
 						if(message != null)
 						{
 							AppHelper.HomePage.OpenNotice(message);

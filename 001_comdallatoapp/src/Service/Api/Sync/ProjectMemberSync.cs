@@ -31,8 +31,7 @@ namespace com.dallato.app.Service.Api.Sync
               case SyncLogSubCategoryType.项目成员修改:
                    {
                                  // Updates change local data only and create no project message.
-                                 var rets = await ProjectService.Instance.UpdateProjectMember(mainId, subId);
-                                 return rets;
+                                 return await ProjectService.Instance.UpdateProjectMember(mainId, subId);
                    }
               case SyncLogSubCategoryType.项目成员删除:
                    {

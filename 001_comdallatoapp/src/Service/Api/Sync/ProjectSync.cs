@@ -17,13 +17,11 @@ namespace com.dallato.app.Service.Api.Sync
             {
                 case SyncLogSubCategoryType.项目修改:
                     {
-                        var ret = await ProjectService.Instance.UpdateProjectInfo(mainId, false);
-                        return ret;
+                        return await ProjectService.Instance.UpdateProjectInfo(mainId, false);
                     }  
                 case SyncLogSubCategoryType.项目删除:
                     {
-                        var ret = await ProjectService.Instance.DeleteProjectInfo(mainId);
-                        return ret;
+                        return await ProjectService.Instance.DeleteProjectInfo(mainId);
                     }
                 // A member-list change reloads the project information, the same call used for
                 // UpdateProject_INFO.
