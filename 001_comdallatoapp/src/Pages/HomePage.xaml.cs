@@ -44,9 +44,9 @@ namespace com.dallato.app.Pages
 			// Seeds the badge at construction; the three subscriptions below keep it current after
 			// that.
 			navMain.MessageCount = ProjectMessageService.Instance.GetNewMessageCount (0);
-			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, "project_message_new", UpdateNewMessage);
-			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, "project_message_update", UpdateNewMessage);
-			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, "project_message_delete", UpdateNewMessage);
+			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, MessagingConstans.Message_ProjectMessageService_New, UpdateNewMessage);
+			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, MessagingConstans.Message_ProjectMessageService_Update, UpdateNewMessage);
+			MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage> (this, MessagingConstans.Message_ProjectMessageService_Delete, UpdateNewMessage);
 
 
 

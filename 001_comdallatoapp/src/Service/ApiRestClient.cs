@@ -40,10 +40,10 @@ namespace com.dallato.app.Service
 		/// null or empty token simply signs the client out.
 		/// </summary>
 		public void ResetTokenHeader(string token){
-			RestClient.RemoveHeader ("dallato_api_token");
+			RestClient.RemoveHeader (AccessTokenData.Key_Header_Token);
 			if(!string.IsNullOrEmpty(token))
 			{
-				RestClient.AddHeader ("dallato_api_token", token);
+				RestClient.AddHeader (AccessTokenData.Key_Header_Token, token);
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace com.dallato.app.Service
             try
             {
                 using System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
-                http.DefaultRequestHeaders.Add("dallato_api_token", token.Token);
+                http.DefaultRequestHeaders.Add(AccessTokenData.Key_Header_Token, token.Token);
                 using MultipartFormDataContent multiPart = new MultipartFormDataContent("--");
                 multiPart.Add(new StreamContent(new MemoryStream(fileBytes)), "uploadfile", filename);
                 // The expiry in days is sent as the last path segment, so the server sets

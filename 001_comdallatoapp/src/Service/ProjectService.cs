@@ -146,17 +146,17 @@ namespace com.dallato.app.Service
                 // project selected".
                 try
                 {
-                    return SecureStorageService.Instance.Get<long>("CurrentProjectId");
+                    return SecureStorageService.Instance.Get<long>(SecureStorageService.Key_CurrentProjectId);
                 }
                 catch { return 0; }
             }
             set
             {
-                var oldValue = SecureStorageService.Instance.Get<long>("CurrentProjectId");
+                var oldValue = SecureStorageService.Instance.Get<long>(SecureStorageService.Key_CurrentProjectId);
                 // Setting the same id again returns here, so the cached view model stays, the
                 // visit time is unchanged and no change message is sent.
                 if (oldValue == value) return;
-                SecureStorageService.Instance.Set<long>("CurrentProjectId", value);
+                SecureStorageService.Instance.Set<long>(SecureStorageService.Key_CurrentProjectId, value);
                 // Clear the cached view model before the message goes out, so listeners that call
                 // GetCurrentProjectInfo rebuild it for the new project.
                 _currentProjectInfo = null;
@@ -164,7 +164,7 @@ namespace com.dallato.app.Service
                 // called here without fetching from the server.
                 UpdateLastVisitTime(value);
                 // Sent after storage and cache are updated, so subscribers read the new id.
-                MessagingCenter.Send<ProjectService>(this, "Project_Current_Changed");
+                MessagingCenter.Send<ProjectService>(this, MessagingConstans.Message_ProjectService_Current_Changed);
             }
         }
         /// <summary>
@@ -308,12 +308,12 @@ namespace com.dallato.app.Service
             // A userId of 0 means the signed-in user.
             if (userId == 0) userId = UserService.Instance.CurrentUserId;
             var memberDao = new ProjectMemberDao();
-            // Only memberships with status 1 count.
-            List<ProjectMember> alllist = memberDao.TableQuery.Where(m => m.status == 1 && m.user_id == userId).ToList();
+            // Only active memberships count.
+            List<ProjectMember> alllist = memberDao.TableQuery.Where(m => m.status == (byte)ProjectMemberStatus.激活 && m.user_id == userId).ToList();
             var ids = alllist.Select(m => m.project_id).ToList();
             // && binds tighter than ||. A project the user is a member of is returned whatever its
-            // status. A project the user only owns is returned only when its status is 1.
-            return pDao.TableQuery.Where(p => ids.Contains(p.id) || p.owner_id == userId && p.status == 1).ToList();
+            // status. A project the user only owns is returned only when it is active.
+            return pDao.TableQuery.Where(p => ids.Contains(p.id) || p.owner_id == userId && p.status == (byte)ProjectStatus.激活).ToList();
         }
         /// <summary>
         /// 获取我的第一个项目，按照创建时间倒序排列
@@ -511,8 +511,8 @@ namespace com.dallato.app.Service
             // count of 0.
             if (pi == null) return -1;
             var dao = new ProjectMemberDao();
-            // Only members with status 1 are counted. The result is stored in member_count.
-            pi.member_count = dao.TableQuery.Where(p => p.project_id == projectId && p.status == 1).Count();
+            // Only active members are counted. The result is stored in member_count.
+            pi.member_count = dao.TableQuery.Where(p => p.project_id == projectId && p.status == (byte)ProjectMemberStatus.激活).Count();
             var pDao = new ProjectInfoDao();
             pDao.Update(pi);
             return pi.member_count;
@@ -603,7 +603,7 @@ namespace com.dallato.app.Service
         {
             ProjectMemberDao pmDao = new ProjectMemberDao();
             //项目管理员
-            var count = pmDao.TableQuery.Where(m => m.role == 1 && m.project_id == projectId && m.user_id == userId).Count();
+            var count = pmDao.TableQuery.Where(m => m.role == (byte)ProjectMemberRole.管理员 && m.project_id == projectId && m.user_id == userId).Count();
             if (count > 0)
             {
                 return true;
@@ -628,8 +628,8 @@ namespace com.dallato.app.Service
             var myInfo = GetProjectMemberByUser(projectId, UserService.Instance.CurrentUserId);
             // A user who is not a member of the project can't call anyone in it.
             if (myInfo == null) return false;
-            // Any role other than 0, or being a manager, allows calls to everyone.
-            if (myInfo.role != 0 || myInfo.is_manager)
+            // Any role other than 普通用户, or being a manager, allows calls to everyone.
+            if (myInfo.role != (byte)ProjectMemberRole.普通用户 || myInfo.is_manager)
             {
                 //管理员、呼叫中心坐席或者部门负责人，可以拨打
                 return true;
@@ -773,7 +773,7 @@ namespace com.dallato.app.Service
                                   name = m.name,
                                   phone = m.phone_num,
                                   tag = m.GetTag(g.groupid),
-                                  isAdmin = m.role == 1,
+                                  isAdmin = m.role == (byte)ProjectMemberRole.管理员,
                                   isManager = false,
                                   isHidePhone = false
                               }).ToList();
@@ -841,7 +841,7 @@ namespace com.dallato.app.Service
                 {
                     await this.UpdateProjectMembers(projectId);
                 }
-                MessagingCenter.Send<ProjectService,ProjectInfo>(this, "project_info_changed", po);
+                MessagingCenter.Send<ProjectService,ProjectInfo>(this, MessagingConstans.Message_ProjectService_ProjectInfoChanged, po);
 
                 return result;
             }
@@ -944,7 +944,7 @@ namespace com.dallato.app.Service
                 // current project's members change.
                 if (projectId == this.CurrentProjectId)
                     _currentProjectInfo = null;
-                MessagingCenter.Send<ProjectService, ProjectMember>(this, "project_member_changed", po);
+                MessagingCenter.Send<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged, po);
             }
             else
             {

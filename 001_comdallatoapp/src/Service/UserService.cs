@@ -437,7 +437,7 @@ namespace com.dallato.app.Service
             {
                 if (this._accessToken == null)
                 {
-                    _accessToken = SecureStorageService.Instance.Get<com.dallato.app.Model.AccessTokenData>("AccessToken");
+                    _accessToken = SecureStorageService.Instance.Get<com.dallato.app.Model.AccessTokenData>(SecureStorageService.Key_AccessToken);
                 }
                 return this._accessToken;
             }
@@ -452,8 +452,8 @@ namespace com.dallato.app.Service
 
                 this._accessToken = value;
 
-                SecureStorageService.Instance.Set<com.dallato.app.Model.AccessTokenData>("AccessToken", this._accessToken);
-				MessagingCenter.Send<UserService>(this,"user_changed");
+                SecureStorageService.Instance.Set<com.dallato.app.Model.AccessTokenData>(SecureStorageService.Key_AccessToken, this._accessToken);
+				MessagingCenter.Send<UserService>(this,MessagingConstans.Message_UserService_UserChanged);
             }
         }
 		#endregion

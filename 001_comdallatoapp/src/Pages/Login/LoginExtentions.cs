@@ -102,7 +102,7 @@ namespace com.dallato.app.Pages.Login
 			if (!_wechatMessageBinding)
 			{
 				_wechatMessageBinding = true;
-				MessagingCenter.Subscribe<Object, WechatUserInfo>(this, "wechat_auth_success", (e, ui) =>
+				MessagingCenter.Subscribe<Object, WechatUserInfo>(this, MessagingConstans.Message_Wechat_Auth_Success, (e, ui) =>
 				{
 					Instance.WechatLoginRunning = true;
 					Instance.WechatUserInfo = ui;
@@ -455,7 +455,7 @@ namespace com.dallato.app.Pages.Login
                                 {
                                         AppHelper.HomePage.TransToProjectPage();
                                         AppHelper.HomePage.RefreshProject();
-										MessagingCenter.Send(UserService.Instance, "user_changed");
+										MessagingCenter.Send(UserService.Instance, MessagingConstans.Message_UserService_UserChanged);
                                         AppHelper.PopPage(Page);
                                     
 

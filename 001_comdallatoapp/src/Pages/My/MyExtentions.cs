@@ -23,7 +23,7 @@ namespace com.dallato.app.Pages.My
 				// Any "user_changed" message from UserService refreshes the cached user info and
 				// then reloads the page. A failed subscription is only logged, so the page still
 				// works without live refresh.
-				MessagingCenter.Subscribe<Service.UserService>(this,"user_changed",async (us)=>
+				MessagingCenter.Subscribe<Service.UserService>(this,MessagingConstans.Message_UserService_UserChanged,async (us)=>
 					{
 						// A user id of 0 means no one is signed in, so nothing is fetched.
 						if(Service.UserService.Instance.CurrentUserId!=0)

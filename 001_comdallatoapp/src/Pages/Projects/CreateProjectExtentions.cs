@@ -220,8 +220,7 @@ namespace com.dallato.app.Pages.Projects
                                     if (_iconFile != null)
                                     {
                                         var imgBytes = await DependencyService.Get<IImageResizer>().ResizeImage(_iconFile, maxWidth: 400, maxHeight: 400);
-                                        // 7 is passed through unchanged to the upload service.
-                                        AttachmentModel attch = await MediaFileService.Instance.Upload("icon.jpg", imgBytes, 7, null);
+                                        AttachmentModel attch = await MediaFileService.Instance.Upload("icon.jpg", imgBytes, FileType.Icon, null);
                                         _createProject.project.icon_id = attch.Id;
                                         this.IsDirty = true;
                                         Logger.Debug(attch.Url);

@@ -33,14 +33,14 @@ namespace com.dallato.app.Pages.Projects
         {
             // Each subscription drops itself after its first message, so one change gives one
             // reload until the page appears again.
-            MessagingCenter.Subscribe<ProjectService, ProjectInfo>(this, "project_info_changed", (data, projectInfo) =>
+            MessagingCenter.Subscribe<ProjectService, ProjectInfo>(this, MessagingConstans.Message_ProjectService_ProjectInfoChanged, (data, projectInfo) =>
             {
-                MessagingCenter.Unsubscribe<ProjectService, ProjectInfo>(this, "project_info_changed");
+                MessagingCenter.Unsubscribe<ProjectService, ProjectInfo>(this, MessagingConstans.Message_ProjectService_ProjectInfoChanged);
                 DoLoadFinished();
             }, null);
-            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, "project_member_changed", (data, projectMember) =>
+            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged, (data, projectMember) =>
             {
-                MessagingCenter.Unsubscribe<ProjectService, ProjectMember>(this, "project_member_changed");
+                MessagingCenter.Unsubscribe<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged);
                 DoLoadFinished();
             }, null);
         }

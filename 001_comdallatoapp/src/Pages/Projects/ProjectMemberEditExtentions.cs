@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using com.dallato.app.Model;
 using Acr.UserDialogs;
 using com.dallato.app.Pages.My;
+using com.dallato.app.Model.Po;
 using com.dallato.app.Model.Project;
 using com.dallato.app.Pages.Message;
 
@@ -126,11 +127,11 @@ namespace com.dallato.app.Pages.Projects
                     IsDirty = true;
                     var isAdmin = bool.Parse(data);
                     if (isAdmin) {
-                        // Admin maps to role 1 and non-admin to role 0; any other stored role is
+                        // Admin maps to 管理员 and non-admin to 普通用户; any other stored role is
                         // overwritten either way.
-                        _projectMember.role = 1;
+                        _projectMember.role = (byte)ProjectMemberRole.管理员;
                     } else {
-                        _projectMember.role = 0;
+                        _projectMember.role = (byte)ProjectMemberRole.普通用户;
                     }
                 }
                 );

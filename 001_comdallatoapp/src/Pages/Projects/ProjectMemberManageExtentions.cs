@@ -67,10 +67,10 @@ namespace com.dallato.app.Pages.Projects
         {
             // Subscribing on each appearance and dropping the subscription after the first
             // matching change gives one reload per visit; changes for other projects are ignored.
-            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, "project_member_changed", (data, projectMember) =>
+            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged, (data, projectMember) =>
             {
                 if (projectMember.project_id == _projectId) {
-                    MessagingCenter.Unsubscribe<ProjectService, ProjectMember>(this, "project_member_changed");
+                    MessagingCenter.Unsubscribe<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged);
                     DoLoadFinished();
                 }
             }, null);

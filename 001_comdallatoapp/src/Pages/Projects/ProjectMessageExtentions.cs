@@ -62,7 +62,7 @@ namespace com.dallato.app.Pages.Projects
 
         /// <summary>
         /// Comments sent from here are always stamped with the current user as sender and
-        /// outer_type 1, whatever the page sent for those fields.
+        /// outer_type CommentType.Message, whatever the page sent for those fields.
         /// </summary>
         public Action<string> MessageCommentAction
         {
@@ -74,7 +74,7 @@ namespace com.dallato.app.Pages.Projects
                     {
                         var comment = serializer.Deserialize<CommentInfo>(data);
                         comment.from_userId = UserService.Instance.CurrentUserId;
-                        comment.outer_type = 1;
+                        comment.outer_type = (int)CommentType.Message;
 
                         // The server only returns the new comment's id, so PutComment fetches the
                         // full record before it is handed back to the page.
@@ -119,7 +119,7 @@ namespace com.dallato.app.Pages.Projects
                         {
                             comment.from_userId = com.to_userid;
                         }
-                        comment.outer_type = 1;
+                        comment.outer_type = (int)CommentType.Message;
                         comment.content = rpc.content;
 
                         DallatoResultLong result = await CommentService.Instance.NewComment_Server(comment);

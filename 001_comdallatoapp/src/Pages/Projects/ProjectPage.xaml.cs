@@ -177,14 +177,14 @@ namespace com.dallato.app.Pages.Projects
             });
 
             //项目信息发送更改 
-            MessagingCenter.Subscribe<ProjectService>(this, "Project_Current_Changed", data =>
+            MessagingCenter.Subscribe<ProjectService>(this, MessagingConstans.Message_ProjectService_Current_Changed, data =>
             {
                 Logger.Debug("on current project changed");
                 UpdateAll();
             });
 
             //用户项目添加/修改/删除消息
-            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, "project_member_changed", (data, projectMember) =>
+            MessagingCenter.Subscribe<ProjectService, ProjectMember>(this, MessagingConstans.Message_ProjectService_ProjectMemberChanged, (data, projectMember) =>
             {
                 // Notifications about other projects are ignored. The same current-project filter
                 // is used by the info and message handlers below.
@@ -199,7 +199,7 @@ namespace com.dallato.app.Pages.Projects
             });
 
             //项目基本信息修改 消息
-            MessagingCenter.Subscribe<ProjectService, com.dallato.app.Po.ProjectInfo>(this, "project_info_changed", (data, projectInfo) =>
+            MessagingCenter.Subscribe<ProjectService, com.dallato.app.Po.ProjectInfo>(this, MessagingConstans.Message_ProjectService_ProjectInfoChanged, (data, projectInfo) =>
             {
                 if (projectInfo.id == ProjectService.Instance.CurrentProjectId)
                 {
@@ -209,11 +209,11 @@ namespace com.dallato.app.Pages.Projects
 
 
 
-            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, "project_message_new", UpdateNewMessage);
+            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, MessagingConstans.Message_ProjectMessageService_New, UpdateNewMessage);
 
-            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, "project_message_update", UpdateMessage);
+            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, MessagingConstans.Message_ProjectMessageService_Update, UpdateMessage);
 
-            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, "project_message_delete", DeleteMessage);
+            MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, MessagingConstans.Message_ProjectMessageService_Delete, DeleteMessage);
 
             // The page subscribes to the sync event, which the message refresh depends on. No
             // unsubscribe is shown, so the handler stays attached after this point.

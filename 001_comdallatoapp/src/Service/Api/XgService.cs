@@ -101,11 +101,11 @@ namespace com.dallato.app.Service.Api
         {
             set
             {
-                SecureStorageService.Instance.Set<string>("CurrentXgToken", value);
+                SecureStorageService.Instance.Set<string>(SecureStorageService.Key_CurrentXgToken, value);
             }
             get
             {
-                return SecureStorageService.Instance.Get<string>("CurrentXgToken");
+                return SecureStorageService.Instance.Get<string>(SecureStorageService.Key_CurrentXgToken);
             }
         }
 

@@ -119,7 +119,7 @@ namespace com.dallato.app.Service.Api.Sync
         public void ClearFinishedSyncLog()
         {
             SyncLogDao syncLogDao = new SyncLogDao();
-            var list = syncLogDao.TableQuery.Where(p => p.status == 1).ToList();
+            var list = syncLogDao.TableQuery.Where(p => p.status == (byte)SyncLogStatusType.已接收).ToList();
             foreach (var item in list)
             {
                 syncLogDao.Delete(item);
@@ -206,7 +206,7 @@ namespace com.dallato.app.Service.Api.Sync
                             main_category = (short)item.main_category,
                             main_object_id = item.main_object_id,
                             receiver_user_id = item.receiver_user_id,
-                            status = 0,
+                            status = (byte)SyncLogStatusType.未接收,
                             sub_category = (short)item.sub_category,
                             sub_object_id = item.sub_object_id
                         });
@@ -238,7 +238,7 @@ namespace com.dallato.app.Service.Api.Sync
 
             // Only pending (status 0) logs, oldest first, so later changes are applied after the
             // earlier ones they depend on.
-            var list = syncLogDao.TableQuery.Where(p => p.status == 0).OrderBy(p => p.create_time).ToList();
+            var list = syncLogDao.TableQuery.Where(p => p.status == (byte)SyncLogStatusType.未接收).OrderBy(p => p.create_time).ToList();
 
             foreach (var item in list)
             {
@@ -267,7 +267,7 @@ namespace com.dallato.app.Service.Api.Sync
                     result.FailedMessage.Add(ex.Message);
                 }
                 //更改为处理过状态
-                item.status = 1;
+                item.status = (byte)SyncLogStatusType.已接收;
                 syncLogDao.Update(item);
             }
             return result;
