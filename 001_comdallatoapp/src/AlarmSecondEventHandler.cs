@@ -1,7 +1,7 @@
 namespace com.dallato.app
 {
     /// <summary>
-    /// Raised with the current value as a plain int; the shown code gives it no unit or range.
+    /// Raised with the current value as a plain int.
     /// </summary>
     public delegate void AlarmSecondEventHandler(int current);
 }

@@ -14,7 +14,7 @@ namespace com.dallato.app.Service
     public class NoticeService
     {
         /// <summary>
-        /// Not used by any method shown here.
+        /// Not used by any method.
         /// </summary>
         string mutex = "";
         static NoticeService instance = new NoticeService();

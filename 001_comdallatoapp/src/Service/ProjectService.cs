@@ -658,7 +658,7 @@ namespace com.dallato.app.Service
             {
                 ProjectJoinRequestDao pjDao = new ProjectJoinRequestDao();
                 // Newest request first. Any database failure is reported as
-                // ProjectJoinRequest_Query_Error instead of being thrown.
+                // Project_获取本地项目申请失败 instead of being thrown.
                 result.data = pjDao.TableQuery.OrderByDescending(m => m.request_time).Where(m => m.userid == userid).ToList();
                 result.statusCode = StatusCode.CODE_成功;
                 return result;
@@ -803,7 +803,7 @@ namespace com.dallato.app.Service
             try
             {
                 // A failed status with null data makes the next line throw. The catch reports that
-                // as ProjectClientLocal.
+                // as Project_更新项目信息失败.
                 var serverResult = await this.GetProject_Server(projectId);
 
                 var project = serverResult.data;
@@ -1037,7 +1037,7 @@ namespace com.dallato.app.Service
             {
 
                 // A failed status with null data throws on the next line. The catch reports it as
-                // ProjectJoinRequestClientLocal.
+                // Project_更新项目申请失败.
                 var serverResult = await this.GetProjectJoinRequest_Server(projectId, joinRequestId);
                 var joinRequest = serverResult.data;
                 ProjectJoinRequest apiModel = new ProjectJoinRequest()

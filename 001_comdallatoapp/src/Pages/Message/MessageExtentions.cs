@@ -163,7 +163,7 @@ namespace com.dallato.app.Pages.Message
             // These callback names must match the names SendNotice.html invokes; a mismatch means
             // the page's event is silently not handled.
             RegisterCallback("select_user", SelectUserAction);
-            RegisterCallback("sendTime_notice", EdGetTimeAction);
+            RegisterCallback("sendTime_notice", EditSendTimeAction);
             RegisterCallback("enclosure_notice", EnclosureAction);
             RegisterCallback("noticetype_change", NoticeTypeAction);
             RegisterCallback("content_change", ContentChangeAction);
@@ -350,7 +350,7 @@ namespace com.dallato.app.Pages.Message
             catch{}
         }
 
-        public Action<string> EdGetTimeAction
+        public Action<string> EditSendTimeAction
         {
             get
             {

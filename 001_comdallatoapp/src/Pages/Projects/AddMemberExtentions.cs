@@ -146,14 +146,14 @@ namespace com.dallato.app.Pages.Projects
 
 		public override void RegisterExtentions ()
 		{
-			RegisterCallback ( "changename_member", ChangNameAction );
-			RegisterCallback ( "changephone_member", ChangPhoneNumAction );
+			RegisterCallback ( "changename_member", ChangeNameAction );
+			RegisterCallback ( "changephone_member", ChangePhoneNumAction );
 			RegisterCallback ( "jobsCategory_member", JobAndCategoryChangeAction );
 		}
 
 		protected override string HtmlPageFilename { get { return "addMember.html"; } }
 
-		public Action<string> ChangNameAction
+		public Action<string> ChangeNameAction
 		{
 			get
 			{
@@ -164,7 +164,7 @@ namespace com.dallato.app.Pages.Projects
 				};
 			}
 		}
-		public Action<string> ChangPhoneNumAction
+		public Action<string> ChangePhoneNumAction
 		{
 			get
 			{

@@ -44,7 +44,7 @@ namespace com.dallato.app.Pages.Projects
                     _titleBar.RightCommand = new Command(async () =>
                     {
                         // The update time is stamped just before sending, so the page can be
-                        // popped only after the server reports NoError.
+                        // popped only after the server reports CODE_成功.
                         _projectMember.update_time = DateTime.Now;
                         var result = await ProjectService.Instance.PutProjectMember(_projectMember);
                         if (result.statusCode != StatusCode.CODE_成功) {

@@ -215,8 +215,8 @@ namespace com.dallato.app.Pages.Projects
 
             MessagingCenter.Subscribe<ProjectMessageService, ProjectMessage>(this, MessagingConstans.Message_ProjectMessageService_Delete, DeleteMessage);
 
-            // The page subscribes to the sync event, which the message refresh depends on. No
-            // unsubscribe is shown, so the handler stays attached after this point.
+            // The page subscribes to the sync event, which the message refresh depends on. It never
+            // unsubscribes, so the handler stays attached after this point.
             SyncService.Instance.OnSyncOver += Instance_OnSyncOver;
 
             TapGestureRecognizer tpMessage = new TapGestureRecognizer()

@@ -98,8 +98,7 @@ namespace com.dallato.app.Service.Api
         }
 
         /// <summary>
-        /// Status is always set to success, even when data is null because the comment could not be
-        /// loaded.
+        /// Reports Comment_获取指定评论失败 when the comment could not be loaded.
         /// </summary>
         public async Task<DallatoResult<CommentInfo>> GetComment(long commentId)
         {

@@ -23,8 +23,7 @@ namespace com.dallato.app.Service.Api.Sync
                     {
                         return await ProjectService.Instance.DeleteProjectInfo(mainId);
                     }
-                // A member-list change reloads the project information, the same call used for
-                // UpdateProject_INFO.
+                // A new project is loaded with the same call as a changed one.
                 case SyncLogSubCategoryType.项目新增:
                     {
                         return await ProjectService.Instance.UpdateProjectInfo(mainId, false);
