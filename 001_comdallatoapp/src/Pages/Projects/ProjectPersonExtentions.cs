@@ -85,7 +85,7 @@ namespace com.dallato.app.Pages.Projects
 					var projectGroups = ProjectService.Instance.GetCurrentProjectGroups ();
 					// The tuple order id, name, "call", icon id, member count, groups is the order
 					// the page reads; DoDebugAction builds the same shape and must stay in step.
-					var projectData = new PageTuple<long,string,string,long,int,List<ProjectGroupViewModel>> (currentProject.id, currentProject.name, "call", currentProject.icon_id, currentProject.member_count, projectGroups);
+					var projectData = new Tuple<long,string,string,long,int,List<ProjectGroupViewModel>> (currentProject.id, currentProject.name, "call", currentProject.icon_id, currentProject.member_count, projectGroups);
 					this.CallbackFunction ("loaddata", projectData);
 				} catch (Exception e) {
 					UserDialogs.Instance.WarnToast (e.Message);
@@ -153,7 +153,7 @@ namespace com.dallato.app.Pages.Projects
                 }
 
                 var projectGroups = ProjectService.Instance.GetCurrentProjectGroups();
-                var projectData = new PageTuple<long, string, string, long, int, List<ProjectGroupViewModel>>(currentProject.id, currentProject.name, "call", currentProject.icon_id, currentProject.member_count, projectGroups);
+                var projectData = new Tuple<long, string, string, long, int, List<ProjectGroupViewModel>>(currentProject.id, currentProject.name, "call", currentProject.icon_id, currentProject.member_count, projectGroups);
 
                 AppHelper.PushPage(new TextViewPage(serializer.Serialize(projectData)), false);
             }
